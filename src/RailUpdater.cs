@@ -1,0 +1,9 @@
+using UnityEngine;
+using RootMotion.FinalIK;
+
+/// <summary>
+/// Has no members; it is empty.
+/// </summary>
+public class RailUpdater : MonoBehaviour
+{
+}

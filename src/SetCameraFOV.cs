@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class SetCameraFOV : Receiver
+{
+	public float fov = 60f;
+
+	protected override void Execute()
+	{
+		PlayerCamera.Instance.Camera.fieldOfView = fov;
+	}
+}
