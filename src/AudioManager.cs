@@ -463,7 +463,7 @@ public class AudioManager : MonoBehaviour, CheckpointListener
         SaveLayers(false);
     }
 
-    public void SaveLayers(bool soft)
+    public void SaveLayers(bool soft = false)
     {
         if (!_audioObject)
         {

@@ -194,7 +194,7 @@ public class ChronoHUD : HUDLayer, CheckpointListener
         {
             // Time only advances while controls are unlocked and the game is not paused; it uses
             // unscaled time so slow motion does not shorten the run.
-            if (GameManager.LockControl == LockInputState.NotLocked && GameData.fTimeScale != 0 && GameData.fTimeScale != 0.000001f)
+            if (GameManager.LockControl == LockControlType.None && GameData.fTimeScale != 0 && GameData.fTimeScale != 0.000001f)
             {
                 elapsedTime += Time.unscaledDeltaTime;
                 UpdateText();

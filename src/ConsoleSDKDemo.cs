@@ -8,7 +8,7 @@ using CysaTra.Main;
 /// Template demo cover the Game Save system and Single Player Ranking and Achievement
 /// </summary>
 [System.Serializable]
-public class GameSave //yo define fields and data objects you want
+public class GameSave : CysaTra.Save.IGameSaveFile //yo define fields and data objects you want
 {
     /// <summary>
     /// Holds one save slot's data; the demo fills it, hands it to DataStore.Save and reads it back

@@ -295,7 +295,7 @@ public class Door : GameActor {
 		
 		bool showButton = false;
 		
-		if (canEnter && playerInTrigger && !Locked && !exitingMenu && PlayerController.Instance.State == PlayerState.Normal) {
+		if (canEnter && playerInTrigger && !Locked && !exitingMenu && PlayerController.Instance.State == PlayerState.Grounded) {
 			// Entering needs a neutral horizontal stick. The jump is frozen so that the Action
 			// press opens the door instead.
 			PlayerController.Instance.FreezeJump = PlayerController.Instance.LeftJoystickAxis.x == 0;

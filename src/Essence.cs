@@ -242,7 +242,7 @@ public class Essence : GameActor
             essence.GetComponent<Rigidbody>().AddForce(Quaternion.AngleAxis(UnityEngine.Random.Range(-angle / 2f, angle / 2f), Vector3.forward) * Vector3.up * UnityEngine.Random.Range(20f, 80f), ForceMode.Impulse);
         }
     }
-    public static void AddExplosionNoFX(int count, Vector3 pos, int angle)
+    public static void AddExplosionNoFX(int count, Vector3 pos, int angle = 360)
     {
         if (!GameManager.HasCollectables)
         {
@@ -257,7 +257,7 @@ public class Essence : GameActor
 			essence.GetComponent<Rigidbody>().AddForce(Quaternion.AngleAxis(UnityEngine.Random.Range(-angle / 2f, angle / 2f), Vector3.forward) * Vector3.up * UnityEngine.Random.Range(25f, 50f), ForceMode.Impulse);
 		}
     }
-	public static ParticleSystem AddExplosion(int count, Vector3 pos, int angle)
+	public static ParticleSystem AddExplosion(int count, Vector3 pos, int angle = 360)
     {
 		AddExplosionNoFX(count, pos, angle);
         
@@ -286,7 +286,7 @@ public class Essence : GameActor
         return rewardAct;
     }
     
-    public static Essence Spawn(Vector3 position, bool noDelay)
+    public static Essence Spawn(Vector3 position, bool noDelay = false)
     {
         Essence col = Instantiate(GD.CollectableData.PrefabCollectabe, position, Quaternion.identity);
         // Delayed stars are thrown in a random direction; no-delay stars skip both the throw and

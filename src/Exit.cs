@@ -2,8 +2,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using System.Collections;
 using System.Collections.Generic;
-using CysaTra.Core.UIService;
-using CysaTra.Core;
 
 public class Exit : GameActor {
 	public Trigger doorTrigger;
@@ -83,7 +81,7 @@ public class Exit : GameActor {
 			if (MustSaveProgression != GameProgression.None && GameActor.GD.CurrentPlayerData.Progression < MustSaveProgression) {
 				GameActor.GD.CurrentPlayerData.Progression = MustSaveProgression;
 			}
-			if (GameManager.Mode == GameMode.Classic) {
+			if (GameManager.Mode == GameMode.Standard) {
 				GameAchievements.Instance.Check_01();
 				GameAchievements.Instance.Check_02();
 				GameAchievements.Instance.Check_05();

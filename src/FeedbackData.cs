@@ -34,7 +34,7 @@ public class Feedback : ScriptableObject
             sourceParticles = particles.GetComponent<ParticleSystem>();
     }
 
-    public FeedbackObject Play(Vector3 position, Transform parent, bool autoDestroy = true, bool copyParentRotation = false)
+    public FeedbackObject Play(Vector3 position, Transform parent = null, bool autoDestroy = true, bool copyParentRotation = false)
     {
         // Pooled?
         if (FeedbackPooler.Instance.IsPooled(this))

@@ -310,7 +310,7 @@ public class FlyShooter : Fly
 		base.ReceivePaintBullet (bullet);
 		
 		// Bouncy and normal paint stop the announce; other paint types leave it running.
-		if( bullet.PaintType == PaintType.BouncyPaint || bullet.PaintType == PaintType.Normal )
+		if( bullet.PaintType == PaintType.BouncyPaint || bullet.PaintType == PaintType.StickyPaint )
 		{
 			anounce.Clear();
 			anounce_em.enabled = false;

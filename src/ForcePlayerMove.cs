@@ -25,7 +25,7 @@ public class ForcePlayerMove : GameActor {
 			// the wait ends early once airborne.
 			PlayerController.Instance.Velocity = new UnityEngine.Vector3(0, PlayerController.Instance.Velocity.y, 0);
 			PlayerController.Instance.LastOrientation = 1;
-			while ((!standOnlyInAir || PlayerController.Instance.State != VState.InAir) && elapsedTime < standDelay) {
+			while ((!standOnlyInAir || (PlayerController.Instance.State != PlayerState.Jumping && PlayerController.Instance.State != PlayerState.Falling)) && elapsedTime < standDelay) {
 				elapsedTime += UnityEngine.Time.deltaTime;
 				yield return null;
 			}

@@ -12,6 +12,15 @@ public class GameAchievements {
 	private const string prefixe = "ACH";
 	public const int AchievementCount = 50;
 
+	/// <summary>
+	/// Named ids for UnlockAchievement, in the same "ACH" plus number numbering.
+	/// </summary>
+	public static class EAchievement {
+		public const int ACH_TOGETHER = 4;
+		public const int ACH_SMASH_ME = 13;
+		public const int ACH_FRIENDLY_FIRE = 14;
+	}
+
 	public static GameAchievements Instance;
 	private int deathCount;
 	private float timeSinceRescue;
@@ -119,14 +128,14 @@ public class GameAchievements {
 	}
 
 	public void Check_02 () {
-		if (GameManager.Mode != GameMode.Story)
+		if (GameManager.Mode != GameMode.Standard)
 			return;
 		if (GameData.Instance.CurrentLevelData.GetRescuedSplashersCount() == 7)
 			UnlockAchievement(2);
 	}
 
 	public void Check_03() {
-		if (GameManager.Mode != GameMode.Story)
+		if (GameManager.Mode != GameMode.Standard)
 			return;
 		// Progress is the absolute number of splashers rescued across the whole game, out of 154,
 		// rather than an increment.

@@ -4,8 +4,6 @@ using System.Numerics;
 using System.Collections.Generic;
 using CysaTra.Save;
 using CysaTra.Inputs;
-using CysaTra.Console;
-using CysaTra.Launcher;
 using CysaTra;
 using System.Linq;
 using UnityEngine.UI;
@@ -313,7 +311,7 @@ public class GameData : ScriptableObject
 					Debug.LogError("Error on Task " + w.name);
 				}
 			}
-			_cbEventList = _cbEventList.Remove(Task).ToList();
+			_cbEventList = _cbEventList.Except(Task).ToList();
 		}
 		catch (Exception e)
 		{
@@ -742,7 +740,7 @@ public class GameData : ScriptableObject
 
 	public static bool isDefaultLang()
     {
-		return LanguageMgr.CurrentLanguage == GameLanguages.English || LanguageMgr.CurrentLanguage == GameLanguages.English_UK;
+		return LanguageMgr.GetLangEnum() == GameLanguages.English;
     }
 	public void RefreshLevelData()
     {

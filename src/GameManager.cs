@@ -1093,7 +1093,7 @@ public class GameManager : MonoBehaviour, CheckpointListener
 
         // recupere les donnees de textures dans GameData
         int textureID;
-        Texture2D paintTex = paintType == PaintType.FoamPaint || paintType == PaintType.BouncyPaint ? gameData.GetPaintTexture(out textureID) : gameData.GetPaintTextureSmall(out textureID);
+        Texture2D paintTex = paintType == PaintType.SpeedyPaint || paintType == PaintType.BouncyPaint ? gameData.GetPaintTexture(out textureID) : gameData.GetPaintTextureSmall(out textureID);
         // This is integer division, so the radius is truncated to whole units. A 24-px brush gives
         // a radius of 1, not 1.5.
         float contactRadius = paintTex.width / PIXEL_TO_UNIT;
@@ -1162,7 +1162,7 @@ public class GameManager : MonoBehaviour, CheckpointListener
             // Foam and bouncy paint use the full-size brush, and every other type uses the small
             // one. This has to match the choice made when paintTex was picked above, or the sizes
             // disagree.
-            if (paintType == PaintType.FoamPaint || paintType == PaintType.BouncyPaint)
+            if (paintType == PaintType.SpeedyPaint || paintType == PaintType.BouncyPaint)
                 pixels = GetPaintPixels(overlapMinX > 0 ? 0 : -paintLeft, overlapMinY > 0 ? 0 : -paintUp, overlapMaxX - overlapMinX, overlapMaxY - overlapMinY, textureID, out blocks);
             else
                 pixels = GetPaintSmallPixels(overlapMinX > 0 ? 0 : -paintLeft, overlapMinY > 0 ? 0 : -paintUp, overlapMaxX - overlapMinX, overlapMaxY - overlapMinY, textureID, out blocks);
@@ -1361,7 +1361,7 @@ public class GameManager : MonoBehaviour, CheckpointListener
     /// Water washes paint off overlays that are already painted, inside the water mask's footprint.
     /// The enqueue parameter is not read.
     /// </summary>
-    public void PaintWaterRadius(Vector3 contactPos, bool enqueue)
+    public void PaintWaterRadius(Vector3 contactPos, bool enqueue = false)
     {
         if (olsphere_colliders_lm == null)
             olsphere_colliders_lm = new Collider[16324];
@@ -1515,7 +1515,7 @@ public class GameManager : MonoBehaviour, CheckpointListener
     /// <summary>
     /// This detects the dominant paint in a rectWidth × rectHeight area centred on posToCheck, in
     /// world units. Sticky, bouncy and foam (indices 0 to 2) are checked after each collider, in
-    /// that order. Goldink, FlatOnly and Conveyor are decided only at the end.
+    /// that order. Blood, BloodPlayer and Goldink are decided only at the end.
     /// </summary>
     public PaintType GetPaintType(Vector3 posToCheck, float rectWidth, float rectHeight, bool ignoreExitBlocks = false)
     {
@@ -1637,9 +1637,9 @@ public class GameManager : MonoBehaviour, CheckpointListener
         }
 
 
-        // The fallback order is Goldink, then FlatOnly, then Conveyor, and it returns None if none
+        // The fallback order is Blood, then BloodPlayer, then Goldink, and it returns None if none
         // passes the threshold.
-        return pixelCountPerPaint[3] > gameData.DetectionMinPxelCount ? PaintType.Goldink : pixelCountPerPaint[4] > gameData.DetectionMinPxelCount ? PaintType.FlatOnly : pixelCountPerPaint[5] > gameData.DetectionMinPxelCount ? PaintType.Conveyor : PaintType.None;
+        return pixelCountPerPaint[3] > gameData.DetectionMinPxelCount ? PaintType.Blood : pixelCountPerPaint[4] > gameData.DetectionMinPxelCount ? PaintType.BloodPlayer : pixelCountPerPaint[5] > gameData.DetectionMinPxelCount ? PaintType.Goldink : PaintType.None;
     }
 
     public static bool IsSticky(PaintType paintType)
@@ -1652,7 +1652,7 @@ public class GameManager : MonoBehaviour, CheckpointListener
         return col.tag == GameManager.TAG_STICKY || col.tag == GameManager.TAG_SPEEDY;
     }
 
-    public void CreatePaintExplosion(int dropCount, float minSpeed, float maxSpeed, PaintType paintType, GameObject source, Vector3 position, bool randomDirection, bool useGravity, float angleOffset)
+    public void CreatePaintExplosion(int dropCount, float minSpeed, float maxSpeed, PaintType paintType, GameObject source, Vector3 position, bool randomDirection, bool useGravity = true, float angleOffset = 0f)
     {
         // Drops are spaced evenly around a full circle starting at angleOffset. For 8 drops the
         // step is 45°. dropCount must be above zero for the step size to be defined.

@@ -214,7 +214,7 @@ public class Goombase : Sentinel
 
 		// Waits while the grounded enemy's player is in any non-normal state, or sight is lost, or
 		// void or wall is detected; the AimDelay wait always comes first.
-		while((PlayerController.Instance.State != PlayerState.Normal && OnGround)
+		while((PlayerController.Instance.State != PlayerState.Grounded && OnGround)
 		     || !playerOnSight || voidDetected || wallDetected)
 		{
             PlayAnim(OnGround && Mathf.Abs(rigBody.velocity.x) < 4 ? "Attack_Stand" : "Slide");

@@ -1,13 +1,9 @@
 using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;
-using CysaTra.Common.Timer;
-using CysaTra.Common.Serialization;
-using CysaTra.Common;
 using CysaTra.Inputs;
 using Rewired;
 using UnityEngine.EventSystems;
-using UnityEngine.Rendering;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
@@ -328,7 +324,7 @@ public class HUD : GameActor
             }
         }
     }
-    public void LoadSceneWithRitual(int index, bool freezeTime, bool delayed = false)
+    public void LoadSceneWithRitual(int index, bool freezeTime = true, bool delayed = false)
     {
         StartCoroutine(CoroutineLoadSceneRitual(index, freezeTime, delayed));
     }
@@ -605,7 +601,7 @@ public class HUD : GameActor
         }
         fadeDuration = 0;
     }
-    public void ScreenFadeOut(float delay, bool floodAnim)
+    public void ScreenFadeOut(float delay, bool floodAnim = false)
     {
         if (floodAnim)
         {

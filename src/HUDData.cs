@@ -1,5 +1,4 @@
 using UnityEngine;
-using CysaTra.Internationalization;
 
 /// <summary>
 /// Interface sounds, menu prefabs and localized mode strings for the heads-up display, held as a

@@ -166,9 +166,9 @@ public class Hub : GameActor
 
         if (IsSpeedrunFinished)
         {
-            // Maps the speedrun mode to a vortex index by its offset from SpeedrunAny, so
-            // speedrunVortexes must follow the enum order with SpeedrunAny first.
-            int i = GameManager.Mode - GameMode.SpeedrunAny;
+            // Maps the speedrun mode to a vortex index by its offset from SpeedrunSelfish, so
+            // speedrunVortexes must follow the enum order with SpeedrunSelfish first.
+            int i = GameManager.Mode - GameMode.SpeedrunSelfish;
             speedrunVortexes[i].gameObject.SetActive(true);
             speedrunVortexes[i].ExitSpeedrun();
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using GameLocalisation;
 using UnityEngine.UI;
 using CysaTra.Leaderboards;
 using CysaTra.Main;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using CysaTra.Inputs;
 using UnityEngine.UI;
-using CysaTra.Animations;
 using UnityEngine.EventSystems;
 
 

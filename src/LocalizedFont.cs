@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using SmartLocalization;
 
 /// <summary>
 /// Swaps in the font returned by HUDData.GetFont() on a Text, or else on a TextMesh and its

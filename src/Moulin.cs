@@ -415,7 +415,7 @@ public class Moulin : Trigger
 
 				if (callElapsedTime >= GD.MoulinData.CallDelay)
 				{
-					GD.MoulinData.MoulinCall.Play(this.transform.position, transform, fullvol:true);
+					GD.MoulinData.MoulinCall.Play(this.transform.position, transform);
 					callElapsedTime = 0;
 					calling = true;
 				}

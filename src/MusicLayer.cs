@@ -319,7 +319,7 @@ public class MusicLayer
         }
     }
 
-    public void Restore (float fadeDuration, bool soft)
+    public void Restore (float fadeDuration, bool soft = false)
     {
         // Any running fade is cancelled before the snapshot is reapplied.
         pitchFadeIn = false;

@@ -436,7 +436,7 @@ public class PaintBullet : MonoBehaviour {
 		Vector3 p = transform.position;
 		// Leaving the level bounds, or player control being locked for a player shot, returns the
 		// bullet to the pool without impact effects.
-		if (p.x < lev_bounds_x_min || p.x > lev_bounds_x_max || p.y < lev_bounds_y_min || p.y > lev_bounds_y_max || (GameManager.LockControl != LockControlMask.Unlocked && senderIsPlayer)) {
+		if (p.x < lev_bounds_x_min || p.x > lev_bounds_x_max || p.y < lev_bounds_y_min || p.y > lev_bounds_y_max || (GameManager.LockControl != LockControlType.None && senderIsPlayer)) {
 			gameObject.SetActive(false);
 			return;
 		}
@@ -544,7 +544,7 @@ public class PaintBullet : MonoBehaviour {
 
 		// A bouncy shot aimed downward at an enemy while the player is airborne drops its target
 		// and flies straight horizontally instead.
-		if (PaintType == PaintType.BouncyPaint && Target.tag == "Enemy" && PlayerController.Instance.State == PlayerState.InAir && dirToTarget.y < 0f) {
+		if (PaintType == PaintType.BouncyPaint && Target.tag == "Enemy" && (PlayerController.Instance.State == PlayerState.Jumping || PlayerController.Instance.State == PlayerState.Falling) && dirToTarget.y < 0f) {
 			direction = Vector3.right * Mathf.Sign(direction.x);
 			Target = null;
 			return;

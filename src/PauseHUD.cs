@@ -1,8 +1,5 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
-using GameAnalyticsSDK;
-using GameAnalyticsSDK.Events;
-using SmartLocalization;
 using UnityEngine.UI;
 using CysaTra.Inputs;
 using CysaTra.Main;
@@ -59,15 +56,15 @@ public class PauseHUD : HUDLayer
 		panel.GetButton(ButtonName_RestartLevel).gameObject.SetActive(!Hub.IsLoaded && GameManager.Mode != GameMode.TimeAttack);
 		panel.GetButton(ButtonName_InkorpHall).gameObject.SetActive(!Hub.IsLoaded && GameManager.Mode != GameMode.TimeAttack && GameManager.Mode != GameMode.SpeedrunSelfish && Hub.IsFirstLevelFinished);
 		panel.GetButton(ButtonName_StopRunning).gameObject.SetActive(GameManager.Mode != GameMode.Standard && (!Hub.IsLoaded || GameManager.Mode != GameMode.TimeAttack));
-		// The "<= GameMode.Speedrun" tests depend on the declared order of the GameMode enum;
+		// The "<= GameMode.TimeAttack" tests depend on the declared order of the GameMode enum;
 		// reordering its members changes which buttons appear.
-		panel.GetButton(ButtonName_TitleScreen).gameObject.SetActive(Hub.IsLoaded && GameManager.Mode <= GameMode.Speedrun);
+		panel.GetButton(ButtonName_TitleScreen).gameObject.SetActive(Hub.IsLoaded && GameManager.Mode <= GameMode.TimeAttack);
 		panel.GetButton(ButtonName_NewRun).gameObject.SetActive(GameManager.Mode != GameMode.Standard && (!Hub.IsLoaded || GameManager.Mode != GameMode.TimeAttack));
-		panel.GetButton(ButtonName_Leaderboard).gameObject.SetActive(Hub.IsLoaded && GameManager.Mode <= GameMode.Speedrun);
-		panel.GetButton(ButtonName_LevelSelection).gameObject.SetActive(Hub.IsLoaded && GameManager.Mode <= GameMode.Speedrun);
+		panel.GetButton(ButtonName_Leaderboard).gameObject.SetActive(Hub.IsLoaded && GameManager.Mode <= GameMode.TimeAttack);
+		panel.GetButton(ButtonName_LevelSelection).gameObject.SetActive(Hub.IsLoaded && GameManager.Mode <= GameMode.TimeAttack);
 		// Exit is offered in the hub for the lower modes, or anywhere while the player has no
 		// progression yet.
-		panel.GetButton(ButtonName_ExitGame).gameObject.SetActive((Hub.IsLoaded && GameManager.Mode <= GameMode.Speedrun)  ||  GameData.Instance.CurrentPlayerData.ActualProgression == GameProgression.None );
+		panel.GetButton(ButtonName_ExitGame).gameObject.SetActive((Hub.IsLoaded && GameManager.Mode <= GameMode.TimeAttack)  ||  GameData.Instance.CurrentPlayerData.ActualProgression == GameProgression.None );
 
 		// The layer starts hidden; it only appears through SwitchPause or the Update check below.
 		Show(false);
@@ -318,7 +315,7 @@ public class PauseHUD : HUDLayer
 	{
 		// The conditions here mirror the Exit button visibility in Start and pick the confirmation
 		// message to show.
-		if(Hub.IsLoaded && GameManager.Mode <= GameMode.Speedrun)
+		if(Hub.IsLoaded && GameManager.Mode <= GameMode.TimeAttack)
 		{
 			UIConfirmation.Instance.Ask(ConfirmationAction.ExitGame);
 		}

@@ -791,7 +791,7 @@ public class PlayerController : GameActor, CheckpointListener
 
     public bool Invincible
     {
-        get { return ((GameManager.LockControl != LockControlType.None) || ((GameManager.cheatMode != CheatModeLvl.NoCheat) && (this.cheatFly || this.cheatInvincible))); }
+        get { return ((GameManager.LockControl != LockControlType.None) || ((GameManager.cheatMode != CheatMode.None) && (this.cheatFly || this.cheatInvincible))); }
     }
 
     public void ManualReset()
@@ -2730,7 +2730,7 @@ public class PlayerController : GameActor, CheckpointListener
 
                 if (col.GetComponent<Cover>().playInsideAmbiance)
                 {
-                    GM.AudioManager.VolumeFade(MusicLayerID.AMBIANCE2_INOUT, GM.AudioManager.GetVolumeofSet(MusicLayerID.AMBIANCE1), GameManager.LockControl == LockControlType.None ? .5f : 0f);
+                    GM.AudioManager.VolumeFade(MusicLayerID.AMBIANCE2, GM.AudioManager.GetVolumeofSet(MusicLayerID.AMBIANCE1), GameManager.LockControl == LockControlType.None ? .5f : 0f);
                 }
             }
         }

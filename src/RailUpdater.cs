@@ -1,5 +1,4 @@
 using UnityEngine;
-using RootMotion.FinalIK;
 
 /// <summary>
 /// Has no members; it is empty.

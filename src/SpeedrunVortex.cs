@@ -43,7 +43,7 @@ public class SpeedrunVortex : Trigger
 	{
 		// Same unlock rules as Awake, so a reset never re-arms a vortex that Awake would have
 		// disabled.
-		if(!Hub.IsSpeedrunFinished && GameManager.Mode > GameMode.Story) return;
+		if(!Hub.IsSpeedrunFinished && GameManager.Mode > GameMode.Standard) return;
 		// Unlike Awake, this reads State rather than ActualState of the boss level.
 		if(speedrunMode == GameMode.SpeedrunAny && GameActor.GD.GetLevelData("C_Boss").State != HubDoorState.Finished) return;
 		if(speedrunMode == GameMode.SpeedrunFull && GameActor.GD.GetGameRescuedSplashersCount() != GameActor.GD.GetTotalSplashersToRescueInGame()) return;
@@ -61,7 +61,7 @@ public class SpeedrunVortex : Trigger
 	protected override void Awake ()
 	{
 		// game mode and is speedrun started?
-		if(!Hub.IsSpeedrunFinished && GameManager.Mode > GameMode.Story)
+		if(!Hub.IsSpeedrunFinished && GameManager.Mode > GameMode.Standard)
 		{
 			gameObject.SetActive(false);
 			return;

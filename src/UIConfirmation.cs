@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
-using GameAnalyticsSDK;
-using GameAnalyticsSDK.Events;
 using UnityEngine.UI;
 
 

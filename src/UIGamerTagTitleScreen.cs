@@ -1,4 +1,3 @@
-using CysaTra.Steamworks;
 using UnityEngine;
 using CysaTra.Main;
 

@@ -47,7 +47,7 @@ public class UILevelSelection : MonoBehaviour
             // Two-digit label: index 0 gives "01", index 9 gives "10".
             lsb.levelNumber.text = ((i + 1 < 10) ? "0" : string.Empty) + (i + 1);
 
-            if (ld.ActualState >= LevelData.LevelState.CodeNotBroken && !missingSplasher)
+            if (ld.ActualState >= HubDoorState.Unlocked && !missingSplasher)
             {
                 lsb.GetComponent<Button>().interactable = true;
             }
@@ -57,7 +57,7 @@ public class UILevelSelection : MonoBehaviour
 
                 // Only levels whose code is not yet reached are masked; a level locked for the
                 // missing splasher still shows its name and medals.
-                if (ld.ActualState < LevelData.LevelState.CodeNotBroken)
+                if (ld.ActualState < HubDoorState.Unlocked)
                 {
                     lsb.levelName.text = "??????????";
                     lsb.personalBest.text = string.Empty;

@@ -29,7 +29,7 @@ public class VictimeManager : GameActor
         for (int i = 0; i < splashers.Count; i++)
         {
             // Priority: dead, then rescued, then saved on an earlier run, else idle.
-            HUD.Instance.SetSplasherState(i, splashers[i].Dead ? SplasherState.Dead : splashers[i].Rescued ? SplasherState.Rescued : splashers[i].AlreadySaved ? SplasherState.AlreadySaved : SplasherState.IdleBonus, false);
+            HUD.Instance.SetSplasherState(i, splashers[i].Dead ? SplasherState.Dead : splashers[i].Rescued ? SplasherState.Saved : splashers[i].AlreadySaved ? SplasherState.AlreadySaved : SplasherState.NotSaved, false);
         }
     }
 
@@ -72,7 +72,7 @@ public class VictimeManager : GameActor
 
     private void OnSplasherRescued(Splasher v)
     {
-        HUD.Instance.SetSplasherState(splashers.IndexOf(v), v.Dead ? SplasherState.Dead : SplasherState.Rescued, true);
+        HUD.Instance.SetSplasherState(splashers.IndexOf(v), v.Dead ? SplasherState.Dead : SplasherState.Saved, true);
     }
 
     public void SaveScore()

@@ -1,6 +1,5 @@
 using CysaTra.Main;
 using UnityEngine;
-using CysaTra.Steamworks;
 
 /// <summary>
 /// Stat and session reporting hooks; every method is empty, so calls have no effect on this

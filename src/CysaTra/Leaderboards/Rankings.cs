@@ -224,7 +224,7 @@ namespace CysaTra.Leaderboards
             }
 
             if (OnReceivedLeaderboardEvent != null && OnReceivedLeaderboardEvent.GetInvocationList().Length > 0)
-                OnReceivedLeaderboardEvent((_lastFilter == LeaderboardFilter.Global) ? LeaderboardResultType.Global : LeaderboardResultType.Friend, results);
+                OnReceivedLeaderboardEvent((_lastFilter == LeaderboardFilter.Global) ? LeaderboardResultType.Global : LeaderboardResultType.Self, results);
 
         }
 

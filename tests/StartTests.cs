@@ -1,0 +1,18 @@
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public class StartTests
+{
+	[Fact]
+	public void HostLoadsSceneZeroAndEndsWithItsInput()
+	{
+		Engine.Reset();
+		System.Console.SetIn(new StringReader("wait 3\nshow\n"));
+		Assert.Equal(0, Program.Main(new string[0]));
+		Assert.Equal(0, SceneManager.GetActiveScene().buildIndex);
+	}
+}
