@@ -20,5 +20,6 @@ public static class Scenes
 		Engine.RegisterScene(1, Hub.SceneName_Hub, HubScene.Build);
 		for (int i = 0; i < Levels.Length; i++)
 			Engine.RegisterScene(2 + i, Levels[i], LevelScene.Build);
+		Engine.RegisterScene(24, "ConsoleSDKDemo", DemoScene.Build);
 	}
 }
