@@ -11,25 +11,10 @@ using Xunit;
 
 public class PlatformTests
 {
-	// The platform layer starts once per process, as in the program. Each test here starts it afresh: the
-	// previous run ends as the program's end does (SteamCore shuts the client down on quit), and the game's
-	// start-once flags are cleared.
-	static void Fresh()
-	{
-		Engine.Shutdown();
-		Engine.Reset();
-		Steam.ClearRunData();
-		Steam.Off = false;
-		Steam.UserId = 1;
-		Steam.CloudFolder = Directory.CreateTempSubdirectory("cloud").FullName;
-		typeof(Core).GetField("b_Initialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-		GameData.Initialized = false;
-	}
-
 	// The game's platform start, as the title does it.
 	static void StartGame()
 	{
-		Fresh();
+		GameRun.Fresh();
 		Scenes.Register();
 		GameAssets.Data.SetInstance();
 		Engine.Frames(2);
@@ -38,7 +23,7 @@ public class PlatformTests
 	[Fact]
 	public void DemoStopsAtTheOwnershipCheck()
 	{
-		Fresh();
+		GameRun.Fresh();
 		TextWriter console = System.Console.Out;
 		StringWriter log = new StringWriter();
 		System.Console.SetOut(log);
