@@ -1,0 +1,178 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+using System.Runtime.Loader;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class LevelTests
+{
+	// Return skips the title's opening, then starts the game: on a new save the intro plays, then the first level.
+	const string IntoFirstLevel = "wait 30\npress Return\nwait 110\npress Return\nwait 700\n";
+
+	// Each start is a new process for the game's statics: the game, the stand-ins, the host and these tests are
+	// loaded afresh and the step (a static method below) runs in that copy, with its own save folders.
+	sealed class NewProcess : AssemblyLoadContext
+	{
+		protected override Assembly Load(AssemblyName name)
+		{
+			if (name.Name != "Game" && name.Name != "Stubs" && name.Name != "Host")
+				return null;
+			return LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, name.Name + ".dll"));
+		}
+	}
+
+	static void Start(string step, string dir)
+	{
+		Type copy = new NewProcess().LoadFromAssemblyPath(typeof(LevelTests).Assembly.Location).GetType(nameof(LevelTests));
+		try
+		{
+			copy.GetMethod(step, BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { dir });
+		}
+		catch (TargetInvocationException e)
+		{
+			ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+		}
+	}
+
+	static void Folders(string dir)
+	{
+		Engine.Reset();
+		Application.persistentDataPath = dir;
+		ManagedSteam.Steam.CloudFolder = Path.Combine(dir, "cloud");
+		ManagedSteam.Steam.Off = false;
+	}
+
+	static void Run(string dir, string lines)
+	{
+		Folders(dir);
+		Console.SetIn(new StringReader(lines));
+		Program.Main(new string[0]);
+	}
+
+	// The title initializes the game data as before any start; then the level is loaded by its name.
+	static void Level(string dir, string scene)
+	{
+		Folders(dir);
+		Scenes.Register();
+		SceneManager.LoadScene(0);
+		Engine.Frames(20);
+		SceneManager.LoadScene(scene);
+		Engine.Frames(150);
+		Assert.Equal(LockControlType.None, GameManager.LockControl);
+	}
+
+	static string NewDir() => Directory.CreateTempSubdirectory("level").FullName;
+
+	static PlayerController Player => PlayerController.Instance;
+
+	static void Hold(KeyCode key, int frames)
+	{
+		Input.SetKey(key, true);
+		Engine.Frames(frames);
+		Input.SetKey(key, false);
+	}
+
+	[Fact]
+	public void FirstLevelPlayedToTheExitIsSavedFinishedAndTheHubLoads()
+	{
+		string dir = NewDir();
+		Start(nameof(PlayFirstLevel), dir);
+		Start(nameof(StartAgain), dir);
+	}
+
+	// Into the first level, a jump, then on to the exit past the splasher and the checkpoint.
+	static void PlayFirstLevel(string dir)
+	{
+		Run(dir, IntoFirstLevel + "press Space\nwait 240\nhold RightArrow 360\nwait 200\n");
+		Assert.Equal(Hub.SceneName_Hub, SceneManager.GetActiveScene().name);
+		FirstLevelFinished();
+	}
+
+	static void StartAgain(string dir)
+	{
+		Run(dir, "wait 30\n");
+		FirstLevelFinished();
+	}
+
+	static void FirstLevelFinished()
+	{
+		LevelData first = GameData.Instance.GetLevelData("A1");
+		Assert.Equal(HubDoorState.Finished, first.State);
+		Assert.Equal(new[] { true, false, false, false, false, false, false }, first.RescuedSplashers);
+		Assert.Equal(HubDoorState.Unlocked, GameData.Instance.GetLevelData("A2").State);
+		Assert.Equal(HubDoorState.Locked, GameData.Instance.GetLevelData("A3").State);
+	}
+
+	[Fact]
+	public void StickyShotPaintsTheWallTileAndHoldsThePlayerOnIt()
+	{
+		Start(nameof(PaintTheWallAndClimbIt), NewDir());
+	}
+
+	// Aiming up-left while walking to the left wall, the sticky shots paint a column of it; the player then
+	// climbs the paint and stays on the wall once the keys are released.
+	static void PaintTheWallAndClimbIt(string dir)
+	{
+		Level(dir, "B1");
+		Collider wall = Physics.OverlapSphere(new Vector3(1f, 5f, 0f), 0.1f, GameManager.LM_COLLISIONS)[0];
+		Assert.Equal(PaintType.None, GameManager.Instance.GetPaintType(new Vector3(1.5f, 5f, 0f), 1f, 1f));
+		Input.SetKey(KeyCode.UpArrow, true);
+		Input.SetKey(KeyCode.LeftArrow, true);
+		Hold(KeyCode.C, 60);
+		Assert.Equal(PaintType.StickyPaint, GameManager.Instance.GetPaintType(new Vector3(1.5f, 5f, 0f), 1f, 1f));
+		SpriteRenderer overlay = wall.transform.GetChild(0).GetComponent<SpriteRenderer>();
+		Assert.True(overlay.enabled);
+		Assert.Contains((Color)(Color32)GameData.Instance.GetPaintColor(PaintType.StickyPaint), overlay.sprite.texture.GetPixels());
+
+		Engine.Frames(60);
+		Input.SetKey(KeyCode.UpArrow, false);
+		Input.SetKey(KeyCode.LeftArrow, false);
+		Engine.Frames(60);
+		Assert.Equal(PlayerState.StuckToWall, Player.State);
+		Assert.True(Player.transform.position.y > 6f);
+	}
+
+	[Fact]
+	public void DeathInTheDeadlyZoneBringsThePlayerBackToTheCheckpoint()
+	{
+		Start(nameof(DieAfterTheCheckpoint), NewDir());
+	}
+
+	static void DieAfterTheCheckpoint(string dir)
+	{
+		Level(dir, "A2");
+		Hold(KeyCode.RightArrow, 150);
+		Engine.Frames(30);
+		Assert.Equal(1, GameManager.Instance.CheckpointIndex);
+		Assert.InRange(Player.transform.position.x, LevelScene.DeadlyX - 2f, LevelScene.DeadlyX + 2f);
+		Hold(KeyCode.Space, 10);
+		Engine.Frames(20);
+		Assert.Equal(PlayerState.Dead, Player.State);
+		Engine.Frames(150);
+		Assert.Equal(PlayerState.Grounded, Player.State);
+		Assert.Equal(GameManager.Instance.checkPoints[1].PlayerPosition, Player.transform.position);
+	}
+
+	[Fact]
+	public void RescuedSplasherIsCountedOnTheHudAndItsStarsCollected()
+	{
+		Start(nameof(RescueTheSplasher), NewDir());
+	}
+
+	static void RescueTheSplasher(string dir)
+	{
+		Level(dir, "A2");
+		Splasher splasher = GameManager.Instance.VictimManager.splashers[0];
+		Animator icon = HUD.Instance.splasherIconsParent.transform.GetChild(0).GetComponent<Animator>();
+		Hold(KeyCode.RightArrow, 50);
+		Assert.True(splasher.Rescued);
+		Assert.NotEqual("Validation", icon.CurrentState(0));
+		Engine.Frames(300);
+		Assert.Equal("Validation", icon.CurrentState(0));
+		Assert.Equal(GameData.Instance.Splasherdata.CollectableCount, GameManager.Instance.StarManager.CurrentScore);
+		Assert.False(GameManager.Instance.VictimManager.FullScore);
+	}
+}
