@@ -1,31 +1,58 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
+using System.Runtime.Loader;
 using ManagedSteam;
 using UnityEngine;
 
-// Each test starts the game as a new run of the program would: the previous run ends as the program's end
-// does, the engine is cleared, and the game's statics go back to their initial values (its start-once
-// flags, instances and caches), with fresh folders for the saves and the Steam cloud.
+// Each start of the program is a new process for the game's statics: the game, the stand-ins, the host and the
+// tests are loaded afresh, and the test's step (a static method of the test class) runs in that copy.
 public static class GameRun
 {
+	sealed class NewProcess : AssemblyLoadContext
+	{
+		protected override Assembly Load(AssemblyName name)
+		{
+			if (name.Name != "Game" && name.Name != "Stubs" && name.Name != "Host")
+				return null;
+			return LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, name.Name + ".dll"));
+		}
+	}
+
+	public static void Start(Type tests, string step, params object[] args)
+	{
+		Type copy = new NewProcess().LoadFromAssemblyPath(tests.Assembly.Location).GetType(tests.FullName);
+		try
+		{
+			copy.GetMethod(step, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Invoke(null, args);
+		}
+		catch (TargetInvocationException e)
+		{
+			ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+		}
+	}
+
+	// Inside a new copy: the engine cleared, and the saves and the Steam cloud in the given folder.
+	public static void Folders(string dir)
+	{
+		Engine.Reset();
+		Application.persistentDataPath = dir;
+		Steam.CloudFolder = Path.Combine(dir, "cloud");
+		Steam.Off = false;
+	}
+
+	public static string NewDir()
+	{
+		return Directory.CreateTempSubdirectory("game").FullName;
+	}
+
+	// Kept for the tests that still call it: clears the engine, not the game's statics.
 	public static void Fresh()
 	{
 		Engine.Shutdown();
-		Engine.Reset();
+		Folders(NewDir());
 		Steam.ClearRunData();
-		Steam.Off = false;
 		Steam.UserId = 1;
-		Steam.CloudFolder = Directory.CreateTempSubdirectory("cloud").FullName;
-		Application.persistentDataPath = Directory.CreateTempSubdirectory("persistent").FullName;
-		foreach (Type type in typeof(GameData).Assembly.GetTypes())
-		{
-			if (type.ContainsGenericParameters)
-				continue;
-			foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-				if (!field.IsLiteral && !field.IsInitOnly)
-					field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
-			type.TypeInitializer?.Invoke(null, null);
-		}
 	}
 }

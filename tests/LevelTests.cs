@@ -1,8 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
-using System.Runtime.ExceptionServices;
-using System.Runtime.Loader;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -12,42 +9,9 @@ public class LevelTests
 	// Return skips the title's opening, then starts the game: on a new save the intro plays, then the first level.
 	const string IntoFirstLevel = "wait 30\npress Return\nwait 110\npress Return\nwait 700\n";
 
-	// Each start is a new process for the game's statics: the game, the stand-ins, the host and these tests are
-	// loaded afresh and the step (a static method below) runs in that copy, with its own save folders.
-	sealed class NewProcess : AssemblyLoadContext
-	{
-		protected override Assembly Load(AssemblyName name)
-		{
-			if (name.Name != "Game" && name.Name != "Stubs" && name.Name != "Host")
-				return null;
-			return LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, name.Name + ".dll"));
-		}
-	}
-
-	static void Start(string step, string dir)
-	{
-		Type copy = new NewProcess().LoadFromAssemblyPath(typeof(LevelTests).Assembly.Location).GetType(nameof(LevelTests));
-		try
-		{
-			copy.GetMethod(step, BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { dir });
-		}
-		catch (TargetInvocationException e)
-		{
-			ExceptionDispatchInfo.Capture(e.InnerException).Throw();
-		}
-	}
-
-	static void Folders(string dir)
-	{
-		Engine.Reset();
-		Application.persistentDataPath = dir;
-		ManagedSteam.Steam.CloudFolder = Path.Combine(dir, "cloud");
-		ManagedSteam.Steam.Off = false;
-	}
-
 	static void Run(string dir, string lines)
 	{
-		Folders(dir);
+		GameRun.Folders(dir);
 		Console.SetIn(new StringReader(lines));
 		Program.Main(new string[0]);
 	}
@@ -55,7 +19,7 @@ public class LevelTests
 	// The title initializes the game data as before any start; then the level is loaded by its name.
 	static void Level(string dir, string scene)
 	{
-		Folders(dir);
+		GameRun.Folders(dir);
 		Scenes.Register();
 		SceneManager.LoadScene(0);
 		Engine.Frames(20);
@@ -63,8 +27,6 @@ public class LevelTests
 		Engine.Frames(150);
 		Assert.Equal(LockControlType.None, GameManager.LockControl);
 	}
-
-	static string NewDir() => Directory.CreateTempSubdirectory("level").FullName;
 
 	static PlayerController Player => PlayerController.Instance;
 
@@ -78,9 +40,9 @@ public class LevelTests
 	[Fact]
 	public void FirstLevelPlayedToTheExitIsSavedFinishedAndTheHubLoads()
 	{
-		string dir = NewDir();
-		Start(nameof(PlayFirstLevel), dir);
-		Start(nameof(StartAgain), dir);
+		string dir = GameRun.NewDir();
+		GameRun.Start(typeof(LevelTests), nameof(PlayFirstLevel), dir);
+		GameRun.Start(typeof(LevelTests), nameof(StartAgain), dir);
 	}
 
 	// Into the first level, a jump, then on to the exit past the splasher and the checkpoint.
@@ -109,7 +71,7 @@ public class LevelTests
 	[Fact]
 	public void StickyShotPaintsTheWallTileAndHoldsThePlayerOnIt()
 	{
-		Start(nameof(PaintTheWallAndClimbIt), NewDir());
+		GameRun.Start(typeof(LevelTests), nameof(PaintTheWallAndClimbIt), GameRun.NewDir());
 	}
 
 	// Aiming up-left while walking to the left wall, the sticky shots paint a column of it; the player then
@@ -138,7 +100,7 @@ public class LevelTests
 	[Fact]
 	public void DeathInTheDeadlyZoneBringsThePlayerBackToTheCheckpoint()
 	{
-		Start(nameof(DieAfterTheCheckpoint), NewDir());
+		GameRun.Start(typeof(LevelTests), nameof(DieAfterTheCheckpoint), GameRun.NewDir());
 	}
 
 	static void DieAfterTheCheckpoint(string dir)
@@ -159,7 +121,7 @@ public class LevelTests
 	[Fact]
 	public void RescuedSplasherIsCountedOnTheHudAndItsStarsCollected()
 	{
-		Start(nameof(RescueTheSplasher), NewDir());
+		GameRun.Start(typeof(LevelTests), nameof(RescueTheSplasher), GameRun.NewDir());
 	}
 
 	static void RescueTheSplasher(string dir)

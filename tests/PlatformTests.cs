@@ -14,7 +14,7 @@ public class PlatformTests
 	// The game's platform start, as the title does it.
 	static void StartGame()
 	{
-		GameRun.Fresh();
+		GameRun.Folders(GameRun.NewDir());
 		Scenes.Register();
 		GameAssets.Data.SetInstance();
 		Engine.Frames(2);
@@ -23,7 +23,12 @@ public class PlatformTests
 	[Fact]
 	public void DemoStopsAtTheOwnershipCheck()
 	{
-		GameRun.Fresh();
+		GameRun.Start(typeof(PlatformTests), nameof(DemoStopsAtTheOwnershipCheckRun));
+	}
+
+	static void DemoStopsAtTheOwnershipCheckRun()
+	{
+		GameRun.Folders(GameRun.NewDir());
 		TextWriter console = System.Console.Out;
 		StringWriter log = new StringWriter();
 		System.Console.SetOut(log);
@@ -45,6 +50,11 @@ public class PlatformTests
 
 	[Fact]
 	public void AchievementsReachTheClientAndReadBack()
+	{
+		GameRun.Start(typeof(PlatformTests), nameof(AchievementsReachTheClientAndReadBackRun));
+	}
+
+	static void AchievementsReachTheClientAndReadBackRun()
 	{
 		StartGame();
 		GameAchievements.Instance.UnlockAchievement(GameAchievements.EAchievement.ACH_SMASH_ME);
@@ -68,6 +78,11 @@ public class PlatformTests
 
 	[Fact]
 	public void SubmittedScoresReadBackRanked()
+	{
+		GameRun.Start(typeof(PlatformTests), nameof(SubmittedScoresReadBackRankedRun));
+	}
+
+	static void SubmittedScoresReadBackRankedRun()
 	{
 		StartGame();
 		List<UserLeaderboardRank> got = null;
