@@ -103,6 +103,8 @@ public static class LevelAssets
 
 		gd.HUDData.pauseMenu = BuildPauseMenu();
 		gd.HUDData.HUDPrefab = BuildHud(gd);
+		PauseAssets.AddTo(gd.HUDData.HUDPrefab.gameObject, gd);
+		TimeAttackAssets.Fill(gd);
 	}
 
 	/// <summary>

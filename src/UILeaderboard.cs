@@ -178,10 +178,10 @@ public class UILeaderboard : MonoBehaviour
 		// Comme on n'utilise pas le style de bouton classique mais juste une
 		// image pour jauger le temps de maintien, on supprime l'effet "flash"
 		// de l'InputSkin en le suprimant mais en gardant le bouton cliquable
-		InputSkin isk = button_switchFilter.GetComponentInChildren<InputSkin>();
+		InputSkin isk = button_switchFilter.GetComponentInChildren<InputSkin>(true);
 		// The InputSkin's image is hidden and the component destroyed, while the button itself
 		// stays clickable.
-		isk.GetComponentInChildren<Image>().enabled = false;
+		isk.GetComponentInChildren<Image>(true).enabled = false;
 		Destroy(isk);
 	}
 
