@@ -15,6 +15,11 @@ public static class Scenes
 
 	public static void Register()
 	{
+		// The project's input axes that the menus read (the game counts left and down as positive).
+		Input.DefineAxis("Horizontal_QW", new[] { KeyCode.LeftArrow, KeyCode.A }, new[] { KeyCode.RightArrow, KeyCode.D });
+		Input.DefineAxis("Vertical_QW", new[] { KeyCode.DownArrow, KeyCode.S }, new[] { KeyCode.UpArrow, KeyCode.W });
+		Input.DefineAxis("Horizontal", new[] { KeyCode.LeftArrow, KeyCode.Q }, new[] { KeyCode.RightArrow, KeyCode.D });
+		Input.DefineAxis("Vertical", new[] { KeyCode.DownArrow, KeyCode.S }, new[] { KeyCode.UpArrow, KeyCode.Z });
 		Engine.MakeAssets(GameAssets.Build);
 		Engine.RegisterScene(0, "Title", TitleScene.Build);
 		Engine.RegisterScene(1, Hub.SceneName_Hub, HubScene.Build);

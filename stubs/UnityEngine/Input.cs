@@ -11,6 +11,7 @@ namespace UnityEngine
 		static HashSet<KeyCode> before = new HashSet<KeyCode>();
 		static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 		static string[] joysticks = new string[0];
+		static readonly Dictionary<string, KeyCode[][]> keyAxes = new Dictionary<string, KeyCode[][]>();
 
 		/// <summary>Host/test API: holds or releases a key from the next frame on.</summary>
 		public static void SetKey(KeyCode key, bool down)
@@ -23,6 +24,9 @@ namespace UnityEngine
 
 		/// <summary>Host/test API: sets an input axis value (0 when never set).</summary>
 		public static void SetAxis(string axisName, float value) { axes[axisName] = value; }
+
+		/// <summary>Host API: an axis of the project's input settings, 1 while a positive key is held, -1 while a negative one is.</summary>
+		public static void DefineAxis(string axisName, KeyCode[] positive, KeyCode[] negative) { keyAxes[axisName] = new[] { positive, negative }; }
 
 		/// <summary>Host/test API: the names of the joysticks plugged in.</summary>
 		public static void SetJoystickNames(params string[] names) { joysticks = names ?? new string[0]; }
@@ -41,6 +45,7 @@ namespace UnityEngine
 			now.Clear();
 			before.Clear();
 			axes.Clear();
+			keyAxes.Clear();
 			joysticks = new string[0];
 			mousePosition = Vector3.zero;
 		}
@@ -61,8 +66,21 @@ namespace UnityEngine
 			}
 		}
 
-		public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out float v) ? v : 0f;
-		public static float GetAxisRaw(string axisName) => axes.TryGetValue(axisName, out float v) ? v : 0f;
+		public static float GetAxis(string axisName) => GetAxisRaw(axisName);
+
+		public static float GetAxisRaw(string axisName)
+		{
+			if (keyAxes.TryGetValue(axisName, out KeyCode[][] keys))
+			{
+				foreach (KeyCode k in keys[0])
+					if (now.Contains(k))
+						return 1f;
+				foreach (KeyCode k in keys[1])
+					if (now.Contains(k))
+						return -1f;
+			}
+			return axes.TryGetValue(axisName, out float v) ? v : 0f;
+		}
 		public static string[] GetJoystickNames() => (string[])joysticks.Clone();
 	}
 }
