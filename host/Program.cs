@@ -4,7 +4,12 @@
 //   hold KEY FRAMES    key down for FRAMES frames
 //   wait FRAMES        FRAMES frames with no key
 //   show               prints the active scene and the texts on screen
+//   plug / unplug      plugs in / unplugs the gamepad (from the next frame)
+//   pad ACTION [FRAMES] holds a gamepad action (Action, Back, Start, DPadY, ...) for one or FRAMES frames
+//   stick X Y FRAMES   holds the gamepad's left stick at X, Y (-1..1) for FRAMES frames
 using System;
+using System.Globalization;
+using Rewired;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -34,6 +39,7 @@ public static class Program
 			return;
 		KeyCode key;
 		int frames;
+		float x, y;
 		switch (words[0])
 		{
 			case "press" when words.Length == 2 && Enum.TryParse(words[1], true, out key):
@@ -48,6 +54,25 @@ public static class Program
 			case "show":
 				Show();
 				break;
+			case "plug":
+				Pad.Plug();
+				break;
+			case "unplug":
+				Pad.Unplug();
+				break;
+			case "pad" when words.Length == 2:
+				HoldPad(words[1], 1);
+				break;
+			case "pad" when words.Length == 3 && int.TryParse(words[2], out frames):
+				HoldPad(words[1], frames);
+				break;
+			case "stick" when words.Length == 4 && Number(words[1], out x) && Number(words[2], out y) && int.TryParse(words[3], out frames):
+				Pad.SetAxis(0, x);
+				Pad.SetAxis(1, y);
+				Engine.Frames(frames);
+				Pad.SetAxis(0, 0f);
+				Pad.SetAxis(1, 0f);
+				break;
 			default:
 				Console.WriteLine("? " + string.Join(" ", words));
 				break;
@@ -59,6 +84,26 @@ public static class Program
 		Input.SetKey(key, true);
 		Engine.Frames(frames);
 		Input.SetKey(key, false);
+	}
+
+	static bool Number(string word, out float value)
+	{
+		return float.TryParse(word, NumberStyles.Float, CultureInfo.InvariantCulture, out value);
+	}
+
+	static void HoldPad(string action, int frames)
+	{
+		try
+		{
+			Pad.SetButton(action, true);
+		}
+		catch (ArgumentException)
+		{
+			Console.WriteLine("? pad " + action);
+			return;
+		}
+		Engine.Frames(frames);
+		Pad.SetButton(action, false);
 	}
 
 	static void Show()

@@ -403,7 +403,7 @@ public class GameData : ScriptableObject
 
     private void InputGamePadMgr_OnControllerDisconnected(int JoystickIndex)
     {
-		
+		QueueTask(SpawnControllerError, "InputGamePadMgr_OnControllerDisconnected");
     }
     public static float fTimeScale { 
 		get
@@ -513,6 +513,7 @@ public class GameData : ScriptableObject
 		notice.SetYesCallback(() =>
 		{
 			_joystickDisconnectedTRCSpawned = false;
+			_trcUIError = null;
 		});
 	}
 
