@@ -7,6 +7,7 @@ using System.Reflection;
 using Rewired;
 using UnityEngine;
 using UnityEngine.Audio;
+using UnityEngine.UI;
 
 public static class GameAssets
 {
@@ -75,6 +76,30 @@ public static class GameAssets
 			im.actions.Add(new InputAction { id = i, name = actions[i] });
 		Data.reinputManager = im;
 		Data.cullingHackCamera = Engine.NewAsset("CullingHackCamera").AddComponent<Camera>();
+
+		// The prefabs the code loads from Resources: the loading screen and the notice box.
+		GameObject loading = new GameObject("UILoading");
+		loading.AddComponent<Canvas>();
+		LocalizedTexts loadingText = loading.AddComponent<LocalizedTexts>();
+		loadingText.locaObjects = new[] { new SerializedTextObject { text = Child(loading, "Text").AddComponent<Text>(), localizedTxt = new LocalizedString { id = "Consoles.Loading" } } };
+		Resources.Register("UILoading", loading);
+		GameObject notice = new GameObject("UINotice");
+		notice.AddComponent<Canvas>();
+		UINotice n = notice.AddComponent<UINotice>();
+		n.NoticeText = Child(notice, "Text").AddComponent<Text>();
+		n.YesButton = Child(notice, "Yes").AddComponent<Button>();
+		Child(n.YesButton.gameObject, "Text").AddComponent<Text>();
+		notice.AddComponent<UICalls>().Add(n.YesButton, notice, "ClickedYes", null);
+		Resources.Register("UINotice", notice);
+
+		LevelAssets.Fill(Data);
+	}
+
+	public static GameObject Child(GameObject parent, string name)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.SetParent(parent.transform, false);
+		return go;
 	}
 
 	static LevelMetaData Level(string scene)
