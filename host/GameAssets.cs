@@ -93,6 +93,7 @@ public static class GameAssets
 		Resources.Register("UINotice", notice);
 
 		LevelAssets.Fill(Data);
+		HubAssets.Fill(Data);
 	}
 
 	public static GameObject Child(GameObject parent, string name)
