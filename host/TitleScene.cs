@@ -3,6 +3,7 @@
 // timeline fires: the opening starts the title animation, the title animation starts the music loop and
 // opens the second press, the fade-out starts the game, the intro ends (or is skipped) into the first level.
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 public static class TitleScene
@@ -25,6 +26,9 @@ public static class TitleScene
 		titleAnim.SetStateClip("Intro", Clip("Intro", EnableStartTime + 1f,
 			new AnimationEvent { functionName = "PlayMusicLoop", time = 1f },
 			new AnimationEvent { functionName = "EnableStartAction", time = EnableStartTime }));
+
+		// The notices (e.g. a controller unplugged) take the menu input through the event system.
+		new GameObject("EventSystem").AddComponent<EventSystem>().gameObject.AddComponent<UIEOEInputModule>();
 
 		GameObject intro = new GameObject("IntroScene");
 		intro.SetActive(false);
