@@ -92,6 +92,7 @@ public static class GameAssets
 		notice.AddComponent<UICalls>().Add(n.YesButton, notice, "ClickedYes", null);
 		Resources.Register("UINotice", notice);
 
+		LanguageAssets.Fill(Data);
 		LevelAssets.Fill(Data);
 		HubAssets.Fill(Data);
 	}

@@ -18,13 +18,11 @@ public class LanguageCategoryEntry
 	}
 
 	/// <summary>
-	/// Gives an empty string when the entry is missing, so the caller falls back to English.
+	/// A missing entry throws (KeyNotFoundException): LanguageMgr then gives the id itself. An empty
+	/// text makes LanguageMgr fall back to English.
 	/// </summary>
 	public string GetStringById(string Id)
 	{
-		string value;
-		if (Entries.TryGetValue(Id, out value) && value != null)
-			return value;
-		return String.Empty;
+		return Entries[Id];
 	}
 }
