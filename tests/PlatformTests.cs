@@ -6,7 +6,10 @@ using CysaTra.Leaderboards;
 using CysaTra.Main;
 using CysaTra.PlatformSpecific.Steam;
 using ManagedSteam;
+using Rewired;
 using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 public class PlatformTests
@@ -115,5 +118,104 @@ public class PlatformTests
 		{
 			Rankings.OnReceivedLeaderboardEvent -= Received;
 		}
+	}
+
+	[Fact]
+	public void TheHubLeaderboardShowsTheSubmittedTimesRankedAndStaysShutWithoutTheClient()
+	{
+		GameRun.Start(typeof(PlatformTests), nameof(ThirteenTimesOnTheFirstLevelsBoard));
+		GameRun.Start(typeof(PlatformTests), nameof(TheClientOff));
+	}
+
+	// The hub after the first level, paused, with the pad on the pause menu's Leaderboards button.
+	static void HubPausedOnTheLeaderboardButton(bool clientOff)
+	{
+		GameRun.Folders(GameRun.NewDir());
+		Steam.Off = clientOff;
+		Scenes.Register();
+		SceneManager.LoadScene(0);
+		Engine.Frames(30);
+		GameData.Instance.GetLevelData("A1").State = HubDoorState.Finished;
+		GameData.Instance.GetLevelData("A2").State = HubDoorState.Unlocked;
+		SceneManager.LoadScene(Hub.SceneName_Hub);
+		Engine.Frames(200);
+		Pad.Plug();
+		Press(KeyCode.Escape, 10);
+		for (int i = 0; i < 4; i++)
+		{
+			Pad.SetAxis(1, -1f);
+			Engine.Frame();
+			Pad.SetAxis(1, 0f);
+			Engine.Frames(10);
+		}
+		Assert.Equal("Button_Leaderboard", HUD.Instance.eventSystem.currentSelectedGameObject.name);
+	}
+
+	static void Press(KeyCode key, int thenFrames)
+	{
+		Input.SetKey(key, true);
+		Engine.Frame();
+		Input.SetKey(key, false);
+		Engine.Frames(thenFrames);
+	}
+
+	static UILeaderboard Board => UILeaderboard.Instance;
+
+	static string[] Row(int i) => new[] { Board.rankEntries[i].text, Board.playerEntries[i].text, Board.timeEntries[i].text };
+
+	// Twelve players' times on the first level's board, then mine, the slowest (submitted during the pause, while the
+	// secretary's requests wait). The board opens on my page; AltAction goes to the top, Menu back to me, RB to the
+	// next level's empty board and LB back; Back closes it.
+	static void ThirteenTimesOnTheFirstLevelsBoard()
+	{
+		HubPausedOnTheLeaderboardButton(false);
+		for (int user = 2; user <= 13; user++)
+		{
+			Steam.UserId = (ulong)user;
+			Rankings.SubmitScoreForBoard(31, 50000 + 500 * user);
+			Engine.Frames(2);
+		}
+		Steam.UserId = 1;
+		Rankings.SubmitScoreForBoard(31, 57250);
+		Engine.Frames(2);
+
+		Press(KeyCode.Return, 90);
+		Assert.True(Board.IsActive);
+		Assert.EndsWith("Level 1/22 : " + GameData.Instance.LevelMetaDataList[0].LevelName.GetString(), Board.txt_boardName.text);
+		Assert.Equal("2/2", Board.txt_pageNumber.text);
+		Assert.Equal(new[] { "11", "", "00:56:00" }, Row(0));
+		Assert.Equal(new[] { "13", "Player", "00:57:25" }, Row(2));
+		Assert.Equal(new[] { "---", "---", "--:--:--" }, Row(3));
+
+		Press(KeyCode.J, 90);
+		Assert.Equal("1/2", Board.txt_pageNumber.text);
+		Assert.Equal(new[] { "1", "", "00:51:00" }, Row(0));
+		Assert.Equal(new[] { "10", "", "00:55:50" }, Row(9));
+		Press(KeyCode.I, 90);
+		Assert.Equal(new[] { "13", "Player", "00:57:25" }, Row(2));
+
+		Press(KeyCode.RightAlt, 90);
+		Assert.Contains("Level 2/22", Board.txt_boardName.text);
+		Assert.Equal("1/1", Board.txt_pageNumber.text);
+		Assert.Equal("---", Row(0)[0]);
+		Press(KeyCode.LeftAlt, 90);
+		Assert.Equal("2/2", Board.txt_pageNumber.text);
+
+		Press(KeyCode.L, 10);
+		Assert.False(Board.IsActive);
+		Assert.True(GameManager.Instance.Paused);
+	}
+
+	// Without the client the button leaves the leaderboard shut (the live-service notice is an empty function), and
+	// shown anyway it closes itself on its next frame.
+	static void TheClientOff()
+	{
+		HubPausedOnTheLeaderboardButton(true);
+		Press(KeyCode.Return, 30);
+		Assert.False(Board.IsActive);
+		Assert.True(GameManager.Instance.Paused);
+		Board.SwitchActive();
+		Engine.Frame();
+		Assert.False(Board.IsActive);
 	}
 }
