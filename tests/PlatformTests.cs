@@ -9,7 +9,6 @@ using ManagedSteam;
 using Rewired;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using Xunit;
 
 public class PlatformTests
