@@ -40,9 +40,11 @@ public static class LevelScene
 			go.SetActive(true);
 		made.Clear();
 
+		// The first and the last (golden, which opens the level's time attack) are on the path, the others past the exit.
 		List<Splasher> splashers = new List<Splasher> { Splasher(SplasherX) };
-		for (int i = 1; i < VictimeManager.SplasherCount; i++)
+		for (int i = 1; i < VictimeManager.SplasherCount - 1; i++)
 			splashers.Add(Splasher(ExitX + 4f + 2f * i));
+		splashers.Add(Splasher(DeadlyX + 8f));
 		BuildCommon(new Bounds(new Vector3(Width / 2f, Height / 2f), new Vector3(Width, Height, 10f)), checkPoints, splashers, Vector3.zero);
 	}
 

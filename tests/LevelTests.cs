@@ -63,7 +63,7 @@ public class LevelTests
 	{
 		LevelData first = GameData.Instance.GetLevelData("A1");
 		Assert.Equal(HubDoorState.Finished, first.State);
-		Assert.Equal(new[] { true, false, false, false, false, false, false }, first.RescuedSplashers);
+		Assert.Equal(new[] { true, false, false, false, false, false, true }, first.RescuedSplashers);
 		Assert.Equal(HubDoorState.Unlocked, GameData.Instance.GetLevelData("A2").State);
 		Assert.Equal(HubDoorState.Locked, GameData.Instance.GetLevelData("A3").State);
 	}
