@@ -64,8 +64,7 @@ public static class GameAssets
 		foreach (string scene in Scenes.Levels)
 		{
 			LevelMetaData level = Level(scene);
-			level.progression = scene == "A1" ? GameProgression.None
-				: scene[0] == 'A' ? GameProgression.Water : scene[0] == 'B' ? GameProgression.Stickink : GameProgression.Bouncink;
+			level.progression = scene[0] == 'A' ? GameProgression.Water : scene[0] == 'B' ? GameProgression.Stickink : GameProgression.Bouncink;
 			Data.LevelMetaDataList.Add(level);
 		}
 		Data.speedrunMetaDataList = new List<LevelMetaData> { Level("SpeedrunSelfish"), Level("SpeedrunFull"), Level("SpeedrunAny") };
