@@ -46,13 +46,4 @@ public static class GameRun
 	{
 		return Directory.CreateTempSubdirectory("game").FullName;
 	}
-
-	// Kept for the tests that still call it: clears the engine, not the game's statics.
-	public static void Fresh()
-	{
-		Engine.Shutdown();
-		Folders(NewDir());
-		Steam.ClearRunData();
-		Steam.UserId = 1;
-	}
 }
