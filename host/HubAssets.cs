@@ -14,11 +14,11 @@ public static class HubAssets
 		hud.modeChangeSounds = Array.ConvertAll(Enum.GetNames(typeof(GameMode)), Sound);
 
 		HubHUD hub = new GameObject("HubHUD").AddComponent<HubHUD>();
-		hub.splasherCount = LevelAssets.Child(hub.gameObject, "SplasherCount");
-		hub.splasherText = LevelAssets.Child(hub.splasherCount, "Text").AddComponent<TextMesh>();
-		hub.mode = LevelAssets.Child(hub.gameObject, "Mode");
-		hub.modeText = LevelAssets.Child(hub.mode, "Text").AddComponent<TextMesh>();
-		hub.arrow = LevelAssets.Child(hub.gameObject, "Arrow");
+		hub.splasherCount = GameAssets.Child(hub.gameObject, "SplasherCount");
+		hub.splasherText = GameAssets.Child(hub.splasherCount, "Text").AddComponent<TextMesh>();
+		hub.mode = GameAssets.Child(hub.gameObject, "Mode");
+		hub.modeText = GameAssets.Child(hub.mode, "Text").AddComponent<TextMesh>();
+		hub.arrow = GameAssets.Child(hub.gameObject, "Arrow");
 		hub.arrow.AddComponent<SpriteRenderer>().sprite = GameAssets.BlankSprite;
 		hud.hubMenu = hub;
 
@@ -29,9 +29,9 @@ public static class HubAssets
 		anim.SetStateClip("Appear", LevelAssets.Clip("Appear", 0.5f, LevelAssets.Parent("ActivateCollider", 0.5f)));
 		gd.CommonEnemyData.VortexAnimation = anim;
 
-		UIModeDescription desc = LevelAssets.Child(hud.HUDPrefab.canvasDescritor.gameObject, "UIModeDescription").AddComponent<UIModeDescription>();
-		desc.modeText = LevelAssets.Child(desc.gameObject, "Mode").AddComponent<Text>();
-		desc.modeDesc = LevelAssets.Child(desc.gameObject, "Description").AddComponent<Text>();
+		UIModeDescription desc = GameAssets.Child(hud.HUDPrefab.canvasDescritor.gameObject, "UIModeDescription").AddComponent<UIModeDescription>();
+		desc.modeText = GameAssets.Child(desc.gameObject, "Mode").AddComponent<Text>();
+		desc.modeDesc = GameAssets.Child(desc.gameObject, "Description").AddComponent<Text>();
 		desc.desc_timeAttack = Text("DescTimeAttack");
 		desc.desc_speedrunSelfish = Text("DescSpeedrunSelfish");
 		desc.desc_speedrunFull = Text("DescSpeedrunFull");

@@ -91,13 +91,13 @@ public static class HubScene
 		door.medal = Renderer(go, "Medal");
 		door.medal.gameObject.AddComponent<Animator>();
 		door.button = Renderer(go, "Button");
-		door.newTxt = LevelAssets.Child(go, "New");
-		door.txt1 = LevelAssets.Child(go, "Txt1").AddComponent<TextMesh>();
-		door.txt2 = LevelAssets.Child(go, "Txt2").AddComponent<TextMesh>();
-		door.chains = LevelAssets.Child(go, "Chains");
-		door.lamp = LevelAssets.Child(go, "Lamp").AddComponent<Animator>();
+		door.newTxt = GameAssets.Child(go, "New");
+		door.txt1 = GameAssets.Child(go, "Txt1").AddComponent<TextMesh>();
+		door.txt2 = GameAssets.Child(go, "Txt2").AddComponent<TextMesh>();
+		door.chains = GameAssets.Child(go, "Chains");
+		door.lamp = GameAssets.Child(go, "Lamp").AddComponent<Animator>();
 		door.toReskin = new SpriteRenderer[0];
-		door.completeParticles = LevelAssets.Child(go, "CompleteParticles").AddComponent<ParticleSystem>();
+		door.completeParticles = GameAssets.Child(go, "CompleteParticles").AddComponent<ParticleSystem>();
 		return door;
 	}
 
@@ -108,7 +108,7 @@ public static class HubScene
 		creature.AddComponent<Animator>();
 		Animate animate = creature.AddComponent<Animate>();
 		animate.animSets = new[] { new AnimationSet { toAnimate = creature, anim = "Unlock", startAnim = "Locked" } };
-		return new BossUnlock { count = count, toTrigger = animate, countText = LevelAssets.Child(creature, "Count").AddComponent<TextMesh>() };
+		return new BossUnlock { count = count, toTrigger = animate, countText = GameAssets.Child(creature, "Count").AddComponent<TextMesh>() };
 	}
 
 	// The secretary's desk: her animator, the desk and the end-of-game sprites, and the speech bubble's text.
@@ -121,10 +121,10 @@ public static class HubScene
 		Renderer(go, "GoomSecretaire");
 		secretaire.replacement = Renderer(go, "Replacement");
 		secretaire.vacations = Renderer(go, "Vacations");
-		GameObject buble = LevelAssets.Child(go, "Buble");
+		GameObject buble = GameAssets.Child(go, "Buble");
 		buble.AddComponent<Canvas>();
 		secretaire.buble = buble.AddComponent<Animator>();
-		secretaire.bubleText = LevelAssets.Child(buble, "Text").AddComponent<Text>();
+		secretaire.bubleText = GameAssets.Child(buble, "Text").AddComponent<Text>();
 		secretaire.standardStrings = Texts("Completion", "SpeedrunRank", "SpeedrunFriend", "SpeedrunLeader", "Quote", "Greeting", "Complete", "TryMode", "Angry");
 		secretaire.timeAttackStrings = Texts("LevelRank", "LevelFriend", "LevelLeader");
 		secretaire.speedrunStrings = Texts("RunLuck", "RunGo");
@@ -150,7 +150,7 @@ public static class HubScene
 
 	static SpriteRenderer Renderer(GameObject parent, string name)
 	{
-		SpriteRenderer sprite = LevelAssets.Child(parent, name).AddComponent<SpriteRenderer>();
+		SpriteRenderer sprite = GameAssets.Child(parent, name).AddComponent<SpriteRenderer>();
 		sprite.sprite = GameAssets.BlankSprite;
 		return sprite;
 	}

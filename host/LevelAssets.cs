@@ -51,7 +51,7 @@ public static class LevelAssets
 		star.spriteRenderer = star.gameObject.AddComponent<SpriteRenderer>();
 		star.trail = star.gameObject.AddComponent<TrailRenderer>();
 		star.gameObject.AddComponent<Rigidbody>().isKinematic = true;
-		star.particles = Child(star.gameObject, "Particles").AddComponent<ParticleSystem>();
+		star.particles = GameAssets.Child(star.gameObject, "Particles").AddComponent<ParticleSystem>();
 		gd.CollectableData.PrefabCollectabe = gd.CollectableData.PrefabCollectabe_Power = star;
 
 		// The checkpoint visual: its appearing clip rings and bursts into stars through the checkpoint.
@@ -59,19 +59,19 @@ public static class LevelAssets
 		Animator visualAnim = visual.AddComponent<Animator>();
 		visualAnim.SetStateClip("CheckpointAppear", Clip("CheckpointAppear", 1f, Parent("PlaySound", 0.1f), Parent("Explode", 0.5f)));
 		visual.AddComponent<ParentExecuteFunction>();
-		Child(visual, "Arrow").AddComponent<SpriteRenderer>();
-		Child(Child(visual, "Text"), "PB_Text").AddComponent<TextMesh>();
-		Child(visual, "Ball").transform.localPosition = Vector3.up * 3f;
+		GameAssets.Child(visual, "Arrow").AddComponent<SpriteRenderer>();
+		GameAssets.Child(GameAssets.Child(visual, "Text"), "PB_Text").AddComponent<TextMesh>();
+		GameAssets.Child(visual, "Ball").transform.localPosition = Vector3.up * 3f;
 		gd.CheckpointData.CheckpointVisual = visual;
 
 		gd.CommonEnemyData.DeathPotato = new GameObject("DeathPotato").AddComponent<DeadPotato>();
-		Child(gd.CommonEnemyData.DeathPotato.gameObject, "Particles").AddComponent<ParticleSystem>();
+		GameAssets.Child(gd.CommonEnemyData.DeathPotato.gameObject, "Particles").AddComponent<ParticleSystem>();
 		gd.Splasherdata.RocketTrail = particles;
 		gd.ElectronicTriggerData.SmokeParticles = Particles;
 		SplasherLetterFeedback letter = new GameObject("Letter").AddComponent<SplasherLetterFeedback>();
 		letter.gameObject.AddComponent<SpriteRenderer>();
 		letter.gameObject.AddComponent<TrailRenderer>();
-		Child(letter.gameObject, "Particles").AddComponent<ParticleSystem>();
+		GameAssets.Child(letter.gameObject, "Particles").AddComponent<ParticleSystem>();
 		gd.Splasherdata.LetterFeedback = letter;
 
 		Controller = ScriptableObject.CreateInstance<ControllerData>();
@@ -84,8 +84,8 @@ public static class LevelAssets
 		GameObject canon = new GameObject("Canon");
 		canon.AddComponent<Animator>();
 		canon.AddComponent<SpriteRenderer>();
-		Child(canon, "Line").AddComponent<LineRenderer>();
-		Child(canon, "Cross").AddComponent<SpriteRenderer>();
+		GameAssets.Child(canon, "Line").AddComponent<LineRenderer>();
+		GameAssets.Child(canon, "Cross").AddComponent<SpriteRenderer>();
 		Controller.CanonObject = canon;
 		Controller.CanonParticles = Particles;
 		Controller.Reticule = new GameObject("Reticule").AddComponent<Animator>();
@@ -116,69 +116,69 @@ public static class LevelAssets
 		GameObject root = new GameObject("HUD");
 		HUD hud = root.AddComponent<HUD>();
 		root.AddComponent<Animator>();
-		hud.blackScreen = Child(root, "BlackScreen").AddComponent<SpriteRenderer>();
+		hud.blackScreen = GameAssets.Child(root, "BlackScreen").AddComponent<SpriteRenderer>();
 		hud.blackScreen.sprite = GameAssets.BlankSprite;
 		hud.blackScreen.color = Color.black;
-		GameObject cam = Child(root, "HUDCamera");
+		GameObject cam = GameAssets.Child(root, "HUDCamera");
 		cam.transform.localPosition = Vector3.back * 10f;
 		hud.hudCamera = cam.AddComponent<Camera>();
 		hud.hudCamera.orthographic = true;
 		hud.hudCamera.orthographicSize = 15f;
 
-		hud.dropCoins = Slide(Child(root, "DropCoins"), Vector3.down * 4f);
+		hud.dropCoins = Slide(GameAssets.Child(root, "DropCoins"), Vector3.down * 4f);
 		hud.dropCoins.gameObject.AddComponent<Animator>();
-		Child(hud.dropCoins.gameObject, "Coin");
-		hud.score = Child(hud.dropCoins.gameObject, "Score").AddComponent<TextMesh>();
-		hud.maxScoreParticles = Child(root, "MaxScoreParticles").AddComponent<ParticleSystem>();
+		GameAssets.Child(hud.dropCoins.gameObject, "Coin");
+		hud.score = GameAssets.Child(hud.dropCoins.gameObject, "Score").AddComponent<TextMesh>();
+		hud.maxScoreParticles = GameAssets.Child(root, "MaxScoreParticles").AddComponent<ParticleSystem>();
 		hud.maxScoreColor = Color.yellow;
 
-		GameObject title = Child(root, "LevelName");
+		GameObject title = GameAssets.Child(root, "LevelName");
 		hud.levelName = title.AddComponent<Animator>();
 		title.AddComponent<ParentExecuteFunction>().parentObject = root;
 		hud.levelName.SetStateClip("ShowUp", Clip("ShowUp", 3f, Parent("PlayTitleAppearSound", 0f), Parent("LevelTitleFinished", 2f)));
-		Child(title, "Text").AddComponent<TextMesh>();
+		GameAssets.Child(title, "Text").AddComponent<TextMesh>();
 		GameObject titleAnim = new GameObject("TitleAnim");
 		hud.titleAnim = titleAnim.AddComponent<Animator>();
 		for (int i = 0; i < 4; i++)
-			Child(titleAnim, "Part" + i);
-		GameObject backpack = Child(Child(titleAnim, "Backpack"), "Sprite");
+			GameAssets.Child(titleAnim, "Part" + i);
+		GameObject backpack = GameAssets.Child(GameAssets.Child(titleAnim, "Backpack"), "Sprite");
 		backpack.AddComponent<SpriteRenderer>();
-		Child(backpack, "Caps");
+		GameAssets.Child(backpack, "Caps");
 		hud.backpackSprites = new[] { GameAssets.BlankSprite, GameAssets.BlankSprite, GameAssets.BlankSprite, GameAssets.BlankSprite };
 		hud.modeChangeAnim = new GameObject("ModeChange").AddComponent<Animator>();
 
 		GameObject icon = new GameObject("SplasherIcon");
 		Tween(icon, Vector3.down);
 		icon.AddComponent<Animator>();
-		Child(icon, "Sprite").AddComponent<SpriteRenderer>();
+		GameAssets.Child(icon, "Sprite").AddComponent<SpriteRenderer>();
 		hud.splasherIcon = icon.AddComponent<SplasherIcon>();
-		hud.splasherIconsParent = Slide(Child(root, "SplasherIconsParent"), Vector3.down * 4f);
+		hud.splasherIconsParent = Slide(GameAssets.Child(root, "SplasherIconsParent"), Vector3.down * 4f);
 		hud.splasherIconsParent.transform.localPosition = new Vector3(0f, 16f, 10f);
 		hud.splasherIconSprites = new Sprite[VictimeManager.SplasherCount];
 		for (int i = 0; i < hud.splasherIconSprites.Length; i++)
 			hud.splasherIconSprites[i] = GameAssets.BlankSprite;
-		hud.arenaOverlay = Child(root, "ArenaOverlay");
-		hud.eventSystem = Child(root, "EventSystem").AddComponent<EventSystem>();
+		hud.arenaOverlay = GameAssets.Child(root, "ArenaOverlay");
+		hud.eventSystem = GameAssets.Child(root, "EventSystem").AddComponent<EventSystem>();
 
 		GameObject canvas = new GameObject("UICanvas");
 		hud.canvasDescritor = canvas.AddComponent<UICanvasDescriptor>();
 		hud.canvasDescritor.canvas = canvas.AddComponent<Canvas>();
-		GameObject panel = Child(canvas, "PausePanel");
+		GameObject panel = GameAssets.Child(canvas, "PausePanel");
 		hud.canvasDescritor.pausePanel = panel.AddComponent<UIPanelDescriptor>();
 		List<Button> buttons = new List<Button>();
 		foreach (string name in new[] { "Button_Resume", "Button_Options", "Button_RestartLevel", "Button_InkorpHall", "Button_StopRunning",
 			"Button_TitleScreen", "Button_NewRun", "Button_ExitGame", "Button_Leaderboard", "Button_LevelSelection" })
-			buttons.Add(Child(panel, name).AddComponent<Button>());
+			buttons.Add(GameAssets.Child(panel, name).AddComponent<Button>());
 		hud.canvasDescritor.pausePanel.buttons = buttons.ToArray();
-		Child(canvas, "EnoughMsg").AddComponent<UIEnoughMsg>();
+		GameAssets.Child(canvas, "EnoughMsg").AddComponent<UIEnoughMsg>();
 		return hud;
 	}
 
 	static PauseHUD BuildPauseMenu()
 	{
 		PauseHUD pause = new GameObject("PauseMenu").AddComponent<PauseHUD>();
-		pause.cheatTips = Child(pause.gameObject, "CheatTips").AddComponent<MeshRenderer>();
-		pause.cheatTipsDemo = Child(pause.gameObject, "CheatTipsDemo").AddComponent<MeshRenderer>();
+		pause.cheatTips = GameAssets.Child(pause.gameObject, "CheatTips").AddComponent<MeshRenderer>();
+		pause.cheatTipsDemo = GameAssets.Child(pause.gameObject, "CheatTipsDemo").AddComponent<MeshRenderer>();
 		return pause;
 	}
 
@@ -219,14 +219,6 @@ public static class LevelAssets
 	static AudioLayer Layer()
 	{
 		return new AudioLayer { clip = GameAssets.Silence, mixer = GameAssets.SfxGroup };
-	}
-
-	public static GameObject Child(GameObject parent, string name)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		go.transform.localPosition = Vector3.zero;
-		return go;
 	}
 
 	public static AnimationClip Clip(string name, float length, params AnimationEvent[] events)

@@ -100,22 +100,22 @@ public static class LevelScene
 		box.size = new Vector3(1.5f, 3f, 1f);
 		player.AddComponent<SauceMachine>();
 		player.AddComponent<PlayerTrail>();
-		LevelAssets.Child(player, "PlayerParticleTrail").AddComponent<ParticleSystem>();
+		GameAssets.Child(player, "PlayerParticleTrail").AddComponent<ParticleSystem>();
 
-		GameObject sprite = LevelAssets.Child(player, "PlayerSprite");
+		GameObject sprite = GameAssets.Child(player, "PlayerSprite");
 		sprite.AddComponent<SpriteRenderer>().sprite = GameAssets.BlankSprite;
 		sprite.AddComponent<Animator>();
 		CapsuleCollider capsule = sprite.AddComponent<CapsuleCollider>();
 		capsule.center = box.center;
 		capsule.radius = 0.75f;
 		capsule.height = 3f;
-		LevelAssets.Child(sprite, "RewardPosition").transform.localPosition = Vector3.up * 4f;
-		GameObject backpack = LevelAssets.Child(LevelAssets.Child(sprite, "Backpack"), "BackpackAnim");
+		GameAssets.Child(sprite, "RewardPosition").transform.localPosition = Vector3.up * 4f;
+		GameObject backpack = GameAssets.Child(GameAssets.Child(sprite, "Backpack"), "BackpackAnim");
 		backpack.AddComponent<Animator>();
 		backpack.AddComponent<Rigidbody>().isKinematic = true;
 		backpack.AddComponent<BoxCollider>().enabled = false;
-		LevelAssets.Child(backpack, "Sprite").AddComponent<SpriteRenderer>();
-		LevelAssets.Child(backpack, "GunPivot").transform.localPosition = Vector3.up * 1.5f;
+		GameAssets.Child(backpack, "Sprite").AddComponent<SpriteRenderer>();
+		GameAssets.Child(backpack, "GunPivot").transform.localPosition = Vector3.up * 1.5f;
 
 		player.AddComponent<PlayerController>().CD = LevelAssets.Controller;
 		return player;
@@ -161,8 +161,8 @@ public static class LevelScene
 		canon.AddComponent<Animator>();
 		PaintCanon paintCanon = canon.AddComponent<PaintCanon>();
 		paintCanon.activeDistance = 1f;
-		paintCanon.point = LevelAssets.Child(canon, "Point").AddComponent<SpriteRenderer>();
-		GameObject zone = LevelAssets.Child(canon, "SphereActiveZone");
+		paintCanon.point = GameAssets.Child(canon, "Point").AddComponent<SpriteRenderer>();
+		GameObject zone = GameAssets.Child(canon, "SphereActiveZone");
 		zone.AddComponent<SphereCollider>().isTrigger = true;
 		zone.AddComponent<PlayerDetectZone>().toTrigger = new GameObject[0];
 	}
@@ -177,11 +177,11 @@ public static class LevelScene
 		look.sprite = GameAssets.BlankSprite;
 		look.sharedMaterial = new Material();
 		meter.AddComponent<PulsingColor>();
-		GameObject bar = LevelAssets.Child(meter, "Bar");
+		GameObject bar = GameAssets.Child(meter, "Bar");
 		bar.AddComponent<SpriteRenderer>().sprite = GameAssets.BlankSprite;
 		bar.AddComponent<LifeBar>();
-		LevelAssets.Child(meter, "ScoreTxt").AddComponent<TextMesh>();
-		GameObject radius = LevelAssets.Child(meter, "AimingRadius");
+		GameAssets.Child(meter, "ScoreTxt").AddComponent<TextMesh>();
+		GameObject radius = GameAssets.Child(meter, "AimingRadius");
 		radius.tag = GameManager.TAG_STARFILLTRIGGER;
 		radius.layer = LayerMask.NameToLayer("AimingAssist");
 		SphereCollider sphere = radius.AddComponent<SphereCollider>();
@@ -210,19 +210,19 @@ public static class LevelScene
 		go.AddComponent<SpriteRenderer>().sprite = GameAssets.BlankSprite;
 		go.AddComponent<Animator>().SetStateClip("Collect", LevelAssets.Clip("Collect", 1f,
 			new AnimationEvent { functionName = "TakeOff", time = 0.3f }, new AnimationEvent { functionName = "DetachLetter", time = 0.5f }));
-		GameObject assist = LevelAssets.Child(go, "AimingAssist");
+		GameObject assist = GameAssets.Child(go, "AimingAssist");
 		assist.layer = LayerMask.NameToLayer("AimingAssist");
 		BoxCollider assistBox = assist.AddComponent<BoxCollider>();
 		assistBox.isTrigger = true;
 		assistBox.center = box.center;
 		assistBox.size = box.size;
-		LevelAssets.Child(go, "Icon").AddComponent<Animator>();
-		GameObject backpack = LevelAssets.Child(go, "BackpackParent");
-		LevelAssets.Child(backpack, "RocketTrailAnchor");
-		GameObject backpackAnim = LevelAssets.Child(backpack, "Backpack");
+		GameAssets.Child(go, "Icon").AddComponent<Animator>();
+		GameObject backpack = GameAssets.Child(go, "BackpackParent");
+		GameAssets.Child(backpack, "RocketTrailAnchor");
+		GameObject backpackAnim = GameAssets.Child(backpack, "Backpack");
 		backpackAnim.AddComponent<SpriteRenderer>();
 		backpackAnim.AddComponent<Animator>();
-		LevelAssets.Child(go, "Letter").AddComponent<TextMesh>();
+		GameAssets.Child(go, "Letter").AddComponent<TextMesh>();
 		return go.AddComponent<Splasher>();
 	}
 

@@ -35,7 +35,7 @@ public static class PauseAssets
 		}
 		panel.defaultButton = panel.GetButton("Button_Resume");
 
-		GameObject go = Child(canvas, "UIConfirmation");
+		GameObject go = GameAssets.Child(canvas, "UIConfirmation");
 		UIConfirmation confirmation = go.AddComponent<UIConfirmation>();
 		confirmation.messageText = Text(go, "Message");
 		foreach (FieldInfo f in typeof(UIConfirmation).GetFields())
@@ -44,7 +44,7 @@ public static class PauseAssets
 		Button(go, "Button_Yes", 0f, -2f, "Action_YES");
 		confirmation.defaultButton = Button(go, "Button_No", 0f, -4f, "Action_NO").gameObject;
 
-		go = Child(canvas, "UIOptions");
+		go = GameAssets.Child(canvas, "UIOptions");
 		UIOptions options = go.AddComponent<UIOptions>();
 		options.sfxSlider = Slider(go, "Slider_SFX", 6f, "SFXSliderValueChanged");
 		options.musicSlider = Slider(go, "Slider_Music", 4f, "MusicSliderValueChanged");
@@ -65,13 +65,13 @@ public static class PauseAssets
 		Button(go, "Button_Close", 0f, -10f, "Action_Close");
 
 		// The level selection: one button per level in LevelMetaDataList's order, six to a row.
-		go = Child(canvas, "UILevelSelection");
+		go = GameAssets.Child(canvas, "UILevelSelection");
 		UILevelSelection selection = go.AddComponent<UILevelSelection>();
 		selection.completionText = Text(go, "Completion");
-		selection.levelButtons = Child(go, "LevelButtons").transform;
+		selection.levelButtons = GameAssets.Child(go, "LevelButtons").transform;
 		for (int i = 0; i < gd.LevelMetaDataList.Count; i++)
 		{
-			LevelSelectionButton level = Child(selection.levelButtons.gameObject, "Level" + i).AddComponent<LevelSelectionButton>();
+			LevelSelectionButton level = GameAssets.Child(selection.levelButtons.gameObject, "Level" + i).AddComponent<LevelSelectionButton>();
 			level.transform.localPosition = new Vector3(2f * (i % 6) - 5f, 6f - 2f * (i / 6), 0f);
 			calls.Add(level.gameObject.AddComponent<Button>(), go, "Action_LoadLevel", null);
 			level.levelNumber = Text(level.gameObject, "Number");
@@ -82,7 +82,7 @@ public static class PauseAssets
 		}
 		selection.defaultButton = Button(go, "Button_Close", 0f, -4f, "Action_Close").gameObject;
 
-		go = Child(canvas, "UILeaderboard");
+		go = GameAssets.Child(canvas, "UILeaderboard");
 		UILeaderboard board = go.AddComponent<UILeaderboard>();
 		board.txt_boardName = Text(go, "BoardName");
 		board.txt_pageNumber = Text(go, "PageNumber");
@@ -104,17 +104,17 @@ public static class PauseAssets
 		board.button_Top = Button(go, "Button_Top", -6f, 2f, "Action_GotoTop");
 		board.button_Me = Button(go, "Button_Me", -6f, 0f, "Action_GotoMe");
 		board.button_switchFilter = Button(go, "Button_SwitchFilter", -6f, -2f, "Action_SwitchFilter");
-		GameObject skin = Child(board.button_switchFilter.gameObject, "InputSkin");
+		GameObject skin = GameAssets.Child(board.button_switchFilter.gameObject, "InputSkin");
 		skin.AddComponent<InputSkin>();
-		Child(skin, "Image").AddComponent<Image>();
+		GameAssets.Child(skin, "Image").AddComponent<Image>();
 		board.button_pageUp = Button(go, "Button_PageUp", 6f, 2f, "Action_UP");
 		board.button_pageDown = Button(go, "Button_PageDown", 6f, -2f, "Action_DOWN");
 		Button(go, "Button_Close", 0f, -6f, "Action_Close");
-		board.loading_icon = Child(go, "Loading");
+		board.loading_icon = GameAssets.Child(go, "Loading");
 		board.defaultButton = board.button_Top.gameObject;
 
 		// The end-of-run panel: its buttons act on the panel itself.
-		go = Child(canvas, "UIEndRunPanel");
+		go = GameAssets.Child(canvas, "UIEndRunPanel");
 		UIEndRunPanel end = go.AddComponent<UIEndRunPanel>();
 		List<Button> buttons = new List<Button>();
 		foreach (string name in new[] { "Continue", "ReplayLevel", "NewRun", "StopRunning", "InkorpHall" })
@@ -125,9 +125,9 @@ public static class PauseAssets
 		end.timeDeltaText = Text(go, "TimeDelta");
 		end.modeText = Text(go, "Mode");
 		end.levelNameText = Text(go, "LevelName");
-		end.newRecord = Child(go, "NewRecord");
+		end.newRecord = GameAssets.Child(go, "NewRecord");
 
-		go = Child(canvas, "UIScorePanel");
+		go = GameAssets.Child(canvas, "UIScorePanel");
 		UIScorePanel score = go.AddComponent<UIScorePanel>();
 		score.data = gd;
 		score.personalBestText = Text(go, "PersonalBest");
@@ -136,8 +136,8 @@ public static class PauseAssets
 		for (int i = 0; i < score.medalTexts.Length; i++)
 			score.medalTexts[i] = Text(go, "MedalTime" + i);
 		score.medalImages = Images(go, "Medal", (int)Medal.Dev);
-		score.exclam = Child(go, "Exclam");
-		score.recordParticles = Child(go, "RecordParticles");
+		score.exclam = GameAssets.Child(go, "Exclam");
+		score.recordParticles = GameAssets.Child(go, "RecordParticles");
 		score.button_leaderboards = Button(go, "Button_Leaderboards", 0f, -6f, "Action_Leaderboard");
 
 		canvas.AddComponent<LocalizedTexts>().locaObjects = labels.ToArray();
@@ -148,21 +148,16 @@ public static class PauseAssets
 		return new LocalizedString { id = id };
 	}
 
-	static GameObject Child(GameObject parent, string name)
-	{
-		return LevelAssets.Child(parent, name);
-	}
-
 	static Text Text(GameObject parent, string name)
 	{
-		return Child(parent, name).AddComponent<Text>();
+		return GameAssets.Child(parent, name).AddComponent<Text>();
 	}
 
 	static Image[] Images(GameObject parent, string name, int count)
 	{
 		Image[] images = new Image[count];
 		for (int i = 0; i < count; i++)
-			images[i] = Child(parent, name + i).AddComponent<Image>();
+			images[i] = GameAssets.Child(parent, name + i).AddComponent<Image>();
 		return images;
 	}
 
@@ -174,7 +169,7 @@ public static class PauseAssets
 
 	static T Control<T>(GameObject panel, string name, float x, float y) where T : Selectable
 	{
-		GameObject go = Child(panel, name);
+		GameObject go = GameAssets.Child(panel, name);
 		go.transform.localPosition = new Vector3(x, y, 0f);
 		Label(go, "Pause." + name);
 		return go.AddComponent<T>();

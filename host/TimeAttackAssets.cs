@@ -11,11 +11,11 @@ public static class TimeAttackAssets
 		GameObject root = new GameObject("ChronoHUD");
 		root.AddComponent<Animator>();
 		ChronoHUD chrono = root.AddComponent<ChronoHUD>();
-		chrono.quickResetTip = LevelAssets.Child(root, "QuickResetTip");
+		chrono.quickResetTip = GameAssets.Child(root, "QuickResetTip");
 		chrono.quickResetTip.transform.localPosition = new Vector3(20f, -13f, 10f);
 		TextMesh tip = Text(chrono.quickResetTip, "Text", Vector3.zero);
 		chrono.quickResetTip.AddComponent<LocalizedTexts>().locaObjects = new[] { new SerializedTextObject { textMesh = tip, localizedTxt = Loca("Chrono.QuickReset") } };
-		chrono.chronoObjects = LevelAssets.Child(root, "Chrono");
+		chrono.chronoObjects = GameAssets.Child(root, "Chrono");
 		chrono.chronoText = Text(chrono.chronoObjects, "Time", new Vector3(20f, 13f, 10f));
 		chrono.modeText = Text(chrono.chronoObjects, "Mode", new Vector3(20f, 12f, 10f));
 		chrono.levelName = Text(chrono.chronoObjects, "LevelName", new Vector3(20f, 11f, 10f));
@@ -27,7 +27,7 @@ public static class TimeAttackAssets
 		gd.HUDData.chronoMenu = chrono;
 		gd.HUDData.locaStr_level = Loca("Pause.Level");
 
-		LevelAssets.Child(gd.HUDData.HUDPrefab.canvasDescritor.gameObject, "NotEnoughMsg").AddComponent<UINotEnoughMsg>();
+		GameAssets.Child(gd.HUDData.HUDPrefab.canvasDescritor.gameObject, "NotEnoughMsg").AddComponent<UINotEnoughMsg>();
 
 		// The class's times for the faster medals; a bronze that a valid run (50 s at least) can reach.
 		foreach (LevelMetaData level in gd.LevelMetaDataList)
@@ -45,7 +45,7 @@ public static class TimeAttackAssets
 
 	static TextMesh Text(GameObject parent, string name, Vector3 position)
 	{
-		GameObject go = LevelAssets.Child(parent, name);
+		GameObject go = GameAssets.Child(parent, name);
 		go.transform.localPosition = position;
 		go.AddComponent<MeshRenderer>();
 		return go.AddComponent<TextMesh>();

@@ -17,13 +17,13 @@ public static class TitleScene
 		GameObject title = new GameObject("TitleScreen");
 		title.SetActive(false);
 		Animator anim = title.AddComponent<Animator>();
-		anim.SetStateClip("Opening", Clip("Opening", OpeningLength, new AnimationEvent { functionName = "PlayTitleScreenAnim", time = OpeningLength }));
-		anim.SetStateClip("StartFadeOut", Clip("StartFadeOut", FadeOutLength, new AnimationEvent { functionName = "StartGame", time = FadeOutLength }));
+		anim.SetStateClip("Opening", LevelAssets.Clip("Opening", OpeningLength, new AnimationEvent { functionName = "PlayTitleScreenAnim", time = OpeningLength }));
+		anim.SetStateClip("StartFadeOut", LevelAssets.Clip("StartFadeOut", FadeOutLength, new AnimationEvent { functionName = "StartGame", time = FadeOutLength }));
 		anim.Play("Opening");
 
 		GameObject timeline = GameAssets.Child(title, "TitleScreenAnim");
 		Animator titleAnim = timeline.AddComponent<Animator>();
-		titleAnim.SetStateClip("Intro", Clip("Intro", EnableStartTime + 1f,
+		titleAnim.SetStateClip("Intro", LevelAssets.Clip("Intro", EnableStartTime + 1f,
 			new AnimationEvent { functionName = "PlayMusicLoop", time = 1f },
 			new AnimationEvent { functionName = "EnableStartAction", time = EnableStartTime }));
 
@@ -35,8 +35,8 @@ public static class TitleScene
 		IntroScene introScene = intro.AddComponent<IntroScene>();
 		introScene.data = GameAssets.Data;
 		Animator introAnim = intro.AddComponent<Animator>();
-		introAnim.SetStateClip("Intro", Clip("Intro", TitleScreen.IntroDuration, new AnimationEvent { functionName = "EndScene", time = TitleScreen.IntroDuration }));
-		introAnim.SetStateClip("Skip", Clip("Skip", 0.5f, new AnimationEvent { functionName = "EndScene", time = 0.5f }));
+		introAnim.SetStateClip("Intro", LevelAssets.Clip("Intro", TitleScreen.IntroDuration, new AnimationEvent { functionName = "EndScene", time = TitleScreen.IntroDuration }));
+		introAnim.SetStateClip("Skip", LevelAssets.Clip("Skip", 0.5f, new AnimationEvent { functionName = "EndScene", time = 0.5f }));
 		introAnim.Play("Intro");
 
 		TitleScreen screen = title.AddComponent<TitleScreen>();
@@ -76,13 +76,5 @@ public static class TitleScene
 		source.clip = GameAssets.Silence;
 		source.loop = name != "MusicIntro";
 		return source;
-	}
-
-	static AnimationClip Clip(string name, float length, params AnimationEvent[] events)
-	{
-		AnimationClip clip = new AnimationClip { name = name, length = length, isLooping = false };
-		foreach (AnimationEvent e in events)
-			clip.AddEvent(e);
-		return clip;
 	}
 }
