@@ -5,6 +5,7 @@ using System.Runtime.ExceptionServices;
 using System.Runtime.Loader;
 using ManagedSteam;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 // Each start of the program is a new process for the game's statics: the game, the stand-ins, the host and the
 // tests are loaded afresh, and the test's step (a static method of the test class) runs in that copy.
@@ -40,6 +41,24 @@ public static class GameRun
 		Application.persistentDataPath = dir;
 		Steam.CloudFolder = Path.Combine(dir, "cloud");
 		Steam.Off = false;
+	}
+
+	// The program's start up to the title, which makes the game data (and the save).
+	public static void Title(string dir)
+	{
+		Folders(dir);
+		Scenes.Register();
+		SceneManager.LoadScene(0);
+		Engine.Frames(30);
+	}
+
+	// A key down for one frame, then as many frames as asked.
+	public static void Press(KeyCode key, int thenFrames)
+	{
+		Input.SetKey(key, true);
+		Engine.Frame();
+		Input.SetKey(key, false);
+		Engine.Frames(thenFrames);
 	}
 
 	public static string NewDir()

@@ -13,10 +13,7 @@ public class HubTests
 	// changes of the test.
 	static void FirstLevelFinished(string dir, Action<GameData> save = null)
 	{
-		GameRun.Folders(dir);
-		Scenes.Register();
-		SceneManager.LoadScene(0);
-		Engine.Frames(30);
+		GameRun.Title(dir);
 		GD.GetLevelData("A1").State = HubDoorState.Finished;
 		GD.GetLevelData("A2").State = HubDoorState.Unlocked;
 		save?.Invoke(GD);
@@ -42,14 +39,6 @@ public class HubTests
 		Input.SetKey(KeyCode.RightArrow, false);
 		Engine.Frames(30);
 		Assert.Same(door, Door.PlayerInFront);
-	}
-
-	static void Press(KeyCode key, int thenFrames)
-	{
-		Input.SetKey(key, true);
-		Engine.Frame();
-		Input.SetKey(key, false);
-		Engine.Frames(thenFrames);
 	}
 
 	// The gamepad's stick for one frame.
@@ -99,7 +88,7 @@ public class HubTests
 		Door door = DoorOf("A3");
 		WalkTo(door);
 		Assert.False(door.button.enabled);
-		Press(KeyCode.Space, 150);
+		GameRun.Press(KeyCode.Space, 150);
 		Assert.Equal(Hub.SceneName_Hub, SceneManager.GetActiveScene().name);
 	}
 
@@ -115,7 +104,7 @@ public class HubTests
 	{
 		IntoTheHub(dir, gd => gd.GetLevelData("A1").ActualRescuedSplashers[6] = true);
 		Door a1 = DoorOf("A1"), a2 = DoorOf("A2");
-		Press(KeyCode.RightAlt, 70);
+		GameRun.Press(KeyCode.RightAlt, 70);
 		Assert.Equal(GameMode.TimeAttack, GameManager.Mode);
 		Assert.False(a1.leds[0].enabled);
 		WalkTo(a1);
@@ -128,7 +117,7 @@ public class HubTests
 		Assert.True(UIModeDescription.Instance.IsActive);
 		Assert.Equal(LanguageMgr.GetStringById("Hub.DescTimeAttack"), UIModeDescription.Instance.modeDesc.text);
 
-		Press(KeyCode.LeftAlt, 70);
+		GameRun.Press(KeyCode.LeftAlt, 70);
 		Assert.Equal(GameMode.Standard, GameManager.Mode);
 		Assert.True(a1.leds[0].enabled);
 		Assert.False(a2.Locked);
@@ -161,11 +150,11 @@ public class HubTests
 			a1.PersonalBestTimes[0] = 12f;
 		});
 		Pad.Plug();
-		Press(KeyCode.Escape, 10);
+		GameRun.Press(KeyCode.Escape, 10);
 		for (int i = 0; i < 5; i++)
 			Stick(0f, -1f);
 		Assert.Equal("Button_LevelSelection", HUD.Instance.eventSystem.currentSelectedGameObject.name);
-		Press(KeyCode.Return, 10);
+		GameRun.Press(KeyCode.Return, 10);
 		Assert.Equal("You have completed 14% of the game.", UILevelSelection.Instance.completionText.text);
 		LevelSelectionButton a3 = UILevelSelection.Instance.levelButtons.GetChild(2).GetComponent<LevelSelectionButton>();
 		Assert.Equal("03", a3.levelNumber.text);
@@ -174,7 +163,7 @@ public class HubTests
 
 		Stick(0f, 1f);
 		Assert.Same(a3.gameObject, HUD.Instance.eventSystem.currentSelectedGameObject);
-		Press(KeyCode.Return, 120);
+		GameRun.Press(KeyCode.Return, 120);
 		Assert.Equal("A3", SceneManager.GetActiveScene().name);
 	}
 }

@@ -12,19 +12,10 @@ public class PauseTests
 	static OptionsData Options => GameData.Instance.CurrentPlayerData.Options;
 	static string Selected => HUD.Instance.eventSystem.currentSelectedGameObject.name;
 
-	// The title makes (and saves) the game data.
-	static void Start(string dir)
-	{
-		GameRun.Folders(dir);
-		Scenes.Register();
-		SceneManager.LoadScene(0);
-		Engine.Frames(30);
-	}
-
 	// Then the level is loaded and plays until control is given, in that mode; a gamepad is plugged in.
 	static PauseHUD Level(string dir, string scene, string mode = "Standard")
 	{
-		Start(dir);
+		GameRun.Title(dir);
 		SceneManager.LoadScene(scene);
 		Pad.Plug();
 		Engine.Frames(300);
@@ -102,7 +93,7 @@ public class PauseTests
 
 	static void NextStartVolumes(string dir, float sfx, float music)
 	{
-		Start(dir);
+		GameRun.Title(dir);
 		Assert.Equal(sfx, Mixer("SFXVolume"), 3);
 		Assert.Equal(music, Mixer("MusicVolume"), 3);
 	}
@@ -199,7 +190,7 @@ public class PauseTests
 
 	static void NextStartOptions(string dir)
 	{
-		Start(dir);
+		GameRun.Title(dir);
 		Assert.Equal(1600, Options.ResolutionWidth);
 		Assert.True(Options.Fullscreen);
 		Assert.False(Options.postProcess);

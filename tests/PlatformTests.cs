@@ -139,7 +139,7 @@ public class PlatformTests
 		SceneManager.LoadScene(Hub.SceneName_Hub);
 		Engine.Frames(200);
 		Pad.Plug();
-		Press(KeyCode.Escape, 10);
+		GameRun.Press(KeyCode.Escape, 10);
 		for (int i = 0; i < 4; i++)
 		{
 			Pad.SetAxis(1, -1f);
@@ -148,14 +148,6 @@ public class PlatformTests
 			Engine.Frames(10);
 		}
 		Assert.Equal("Button_Leaderboard", HUD.Instance.eventSystem.currentSelectedGameObject.name);
-	}
-
-	static void Press(KeyCode key, int thenFrames)
-	{
-		Input.SetKey(key, true);
-		Engine.Frame();
-		Input.SetKey(key, false);
-		Engine.Frames(thenFrames);
 	}
 
 	static UILeaderboard Board => UILeaderboard.Instance;
@@ -178,7 +170,7 @@ public class PlatformTests
 		Rankings.SubmitScoreForBoard(31, 57250);
 		Engine.Frames(2);
 
-		Press(KeyCode.Return, 90);
+		GameRun.Press(KeyCode.Return, 90);
 		Assert.True(Board.IsActive);
 		Assert.EndsWith("Level 1/22 : " + GameData.Instance.LevelMetaDataList[0].LevelName.GetString(), Board.txt_boardName.text);
 		Assert.Equal("2/2", Board.txt_pageNumber.text);
@@ -186,21 +178,21 @@ public class PlatformTests
 		Assert.Equal(new[] { "13", "Player", "00:57:25" }, Row(2));
 		Assert.Equal(new[] { "---", "---", "--:--:--" }, Row(3));
 
-		Press(KeyCode.J, 90);
+		GameRun.Press(KeyCode.J, 90);
 		Assert.Equal("1/2", Board.txt_pageNumber.text);
 		Assert.Equal(new[] { "1", "", "00:51:00" }, Row(0));
 		Assert.Equal(new[] { "10", "", "00:55:50" }, Row(9));
-		Press(KeyCode.I, 90);
+		GameRun.Press(KeyCode.I, 90);
 		Assert.Equal(new[] { "13", "Player", "00:57:25" }, Row(2));
 
-		Press(KeyCode.RightAlt, 90);
+		GameRun.Press(KeyCode.RightAlt, 90);
 		Assert.Contains("Level 2/22", Board.txt_boardName.text);
 		Assert.Equal("1/1", Board.txt_pageNumber.text);
 		Assert.Equal("---", Row(0)[0]);
-		Press(KeyCode.LeftAlt, 90);
+		GameRun.Press(KeyCode.LeftAlt, 90);
 		Assert.Equal("2/2", Board.txt_pageNumber.text);
 
-		Press(KeyCode.L, 10);
+		GameRun.Press(KeyCode.L, 10);
 		Assert.False(Board.IsActive);
 		Assert.True(GameManager.Instance.Paused);
 	}
@@ -210,7 +202,7 @@ public class PlatformTests
 	static void TheClientOff()
 	{
 		HubPausedOnTheLeaderboardButton(true);
-		Press(KeyCode.Return, 30);
+		GameRun.Press(KeyCode.Return, 30);
 		Assert.False(Board.IsActive);
 		Assert.True(GameManager.Instance.Paused);
 		Board.SwitchActive();

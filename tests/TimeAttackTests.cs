@@ -12,24 +12,13 @@ public class TimeAttackTests
 	// the hub is loaded and its title plays until control is given.
 	static void IntoTheHub(string dir, Action<GameData> save = null)
 	{
-		GameRun.Folders(dir);
-		Scenes.Register();
-		SceneManager.LoadScene(0);
-		Engine.Frames(30);
+		GameRun.Title(dir);
 		GD.GetLevelData("A1").State = HubDoorState.Finished;
 		GD.GetLevelData("A1").ActualRescuedSplashers[6] = true;
 		GD.GetLevelData("A2").State = HubDoorState.Unlocked;
 		save?.Invoke(GD);
 		SceneManager.LoadScene(Hub.SceneName_Hub);
 		Engine.Frames(200);
-	}
-
-	static void Press(KeyCode key, int thenFrames)
-	{
-		Input.SetKey(key, true);
-		Engine.Frame();
-		Input.SetKey(key, false);
-		Engine.Frames(thenFrames);
 	}
 
 	static void WalkTo(float x)
@@ -43,12 +32,12 @@ public class TimeAttackTests
 	// In the hub, the right shoulder switches to time attack (A1's door shows its medal), then the player enters it.
 	static void IntoTimeAttack(Medal medal)
 	{
-		Press(KeyCode.RightAlt, 70);
+		GameRun.Press(KeyCode.RightAlt, 70);
 		Assert.Equal(GameMode.TimeAttack, GameManager.Mode);
 		Assert.Same(GD.GetMedalSprite(medal, false), Hub.Instance.doors[0].medal.sprite);
 		WalkTo(HubScene.FirstDoorX - 3f);
 		Engine.Frames(30);
-		Press(KeyCode.Space, 150);
+		GameRun.Press(KeyCode.Space, 150);
 		Assert.Equal("A1", SceneManager.GetActiveScene().name);
 	}
 
@@ -113,7 +102,7 @@ public class TimeAttackTests
 		Assert.Equal(Color.red, split.color);
 
 		Input.SetKey(KeyCode.LeftAlt, true);
-		Press(KeyCode.RightAlt, 0);
+		GameRun.Press(KeyCode.RightAlt, 0);
 		Input.SetKey(KeyCode.LeftAlt, false);
 		ChronoHUD before = ChronoHUD.Instance;
 		Engine.Frames(30);
@@ -205,7 +194,7 @@ public class TimeAttackTests
 		Assert.False(UIScorePanel.Instance.IsActive);
 		string levelTime = Chrono;
 		Assert.Equal(levelTime, UIEndRunPanel.Instance.timeText.text);
-		Press(KeyCode.Return, 150);
+		GameRun.Press(KeyCode.Return, 150);
 		Assert.Equal("A2", SceneManager.GetActiveScene().name);
 		Assert.Equal(HubDoorState.Finished, GD.GetLevelData("A1").State);
 		Assert.Equal(ChronometerState.Running, ChronoHUD.State);
@@ -277,8 +266,8 @@ public class TimeAttackTests
 		// A click on the end panel's hub button, then Yes.
 		UIEndRunPanel.Instance.GetButton("Button_InkorpHall").onClick.Invoke();
 		Engine.Frames(10);
-		Press(KeyCode.UpArrow, 10);
-		Press(KeyCode.Return, 300);
+		GameRun.Press(KeyCode.UpArrow, 10);
+		GameRun.Press(KeyCode.Return, 300);
 		Assert.Equal(Hub.SceneName_Hub, SceneManager.GetActiveScene().name);
 		Assert.Equal(GameMode.Standard, GameManager.Mode);
 		Assert.Equal(Hub.Instance.speedrunVortexes[2].transform.position.x, PlayerController.Instance.transform.position.x, 1f);
