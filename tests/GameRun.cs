@@ -43,13 +43,32 @@ public static class GameRun
 		Steam.Off = false;
 	}
 
-	// The program's start up to the title, which makes the game data (and the save).
-	public static void Title(string dir)
+	// The program's start up to the title, which makes the game data (and the save), with the Steam client on or off.
+	public static void Title(string dir, bool steamOff = false)
 	{
 		Folders(dir);
+		Steam.Off = steamOff;
 		Scenes.Register();
 		SceneManager.LoadScene(0);
 		Engine.Frames(30);
+	}
+
+	// The title makes the game data; the save then has A1 finished and A2 open, as after the first level, and the
+	// changes of the test.
+	public static void FirstLevelFinished(string dir, Action<GameData> save = null, bool steamOff = false)
+	{
+		Title(dir, steamOff);
+		GameData.Instance.GetLevelData("A1").State = HubDoorState.Finished;
+		GameData.Instance.GetLevelData("A2").State = HubDoorState.Unlocked;
+		save?.Invoke(GameData.Instance);
+	}
+
+	// Then the hub is loaded and its title plays until control is given.
+	public static void IntoTheHub(string dir, Action<GameData> save = null, bool steamOff = false)
+	{
+		FirstLevelFinished(dir, save, steamOff);
+		SceneManager.LoadScene(Hub.SceneName_Hub);
+		Engine.Frames(200);
 	}
 
 	// A key down for one frame, then as many frames as asked.

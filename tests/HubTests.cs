@@ -9,22 +9,9 @@ public class HubTests
 {
 	static GameData GD => GameData.Instance;
 
-	// The title makes the game data; the save then has A1 finished and A2 open, as after the first level, and the
-	// changes of the test.
-	static void FirstLevelFinished(string dir, Action<GameData> save = null)
-	{
-		GameRun.Title(dir);
-		GD.GetLevelData("A1").State = HubDoorState.Finished;
-		GD.GetLevelData("A2").State = HubDoorState.Unlocked;
-		save?.Invoke(GD);
-	}
-
-	// The hub is loaded and its title plays until control is given.
 	static void IntoTheHub(string dir, Action<GameData> save = null)
 	{
-		FirstLevelFinished(dir, save);
-		SceneManager.LoadScene(Hub.SceneName_Hub);
-		Engine.Frames(200);
+		GameRun.IntoTheHub(dir, save);
 		Assert.Equal(LockControlType.None, GameManager.LockControl);
 	}
 
@@ -62,7 +49,7 @@ public class HubTests
 
 	static void SaveWithFirstLevelFinished(string dir)
 	{
-		FirstLevelFinished(dir);
+		GameRun.FirstLevelFinished(dir);
 		GD.SavePlayerData();
 		Engine.Shutdown();
 	}

@@ -8,7 +8,6 @@ using CysaTra.PlatformSpecific.Steam;
 using ManagedSteam;
 using Rewired;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 public class PlatformTests
@@ -129,15 +128,7 @@ public class PlatformTests
 	// The hub after the first level, paused, with the pad on the pause menu's Leaderboards button.
 	static void HubPausedOnTheLeaderboardButton(bool clientOff)
 	{
-		GameRun.Folders(GameRun.NewDir());
-		Steam.Off = clientOff;
-		Scenes.Register();
-		SceneManager.LoadScene(0);
-		Engine.Frames(30);
-		GameData.Instance.GetLevelData("A1").State = HubDoorState.Finished;
-		GameData.Instance.GetLevelData("A2").State = HubDoorState.Unlocked;
-		SceneManager.LoadScene(Hub.SceneName_Hub);
-		Engine.Frames(200);
+		GameRun.IntoTheHub(GameRun.NewDir(), steamOff: clientOff);
 		Pad.Plug();
 		GameRun.Press(KeyCode.Escape, 10);
 		for (int i = 0; i < 4; i++)

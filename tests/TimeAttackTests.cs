@@ -8,17 +8,14 @@ public class TimeAttackTests
 {
 	static GameData GD => GameData.Instance;
 
-	// The title makes the game data; the save then gets A1 finished with its golden splasher rescued and A2 open;
-	// the hub is loaded and its title plays until control is given.
+	// The hub after the first level, whose golden splasher was rescued.
 	static void IntoTheHub(string dir, Action<GameData> save = null)
 	{
-		GameRun.Title(dir);
-		GD.GetLevelData("A1").State = HubDoorState.Finished;
-		GD.GetLevelData("A1").ActualRescuedSplashers[6] = true;
-		GD.GetLevelData("A2").State = HubDoorState.Unlocked;
-		save?.Invoke(GD);
-		SceneManager.LoadScene(Hub.SceneName_Hub);
-		Engine.Frames(200);
+		GameRun.IntoTheHub(dir, gd =>
+		{
+			gd.GetLevelData("A1").ActualRescuedSplashers[6] = true;
+			save?.Invoke(gd);
+		});
 	}
 
 	static void WalkTo(float x)

@@ -79,10 +79,7 @@ public class TitleTests : IDisposable
 
 	static void NewSaveWithFirstLevelFinished(string dir, bool steamOff)
 	{
-		Settings(dir, steamOff);
-		Scenes.Register();
-		SceneManager.LoadScene(0);
-		Engine.Frames(30);
+		GameRun.Title(dir, steamOff);
 		Assert.Equal(GameData.Instance.version, BitConverter.ToInt32(File.ReadAllBytes(SavePath(dir, steamOff)), 0));
 		FirstLevel.State = HubDoorState.Finished;
 		GameData.Instance.SavePlayerData();
