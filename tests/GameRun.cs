@@ -24,6 +24,7 @@ public static class GameRun
 	public static void Start(Type tests, string step, params object[] args)
 	{
 		Type copy = new NewProcess().LoadFromAssemblyPath(tests.Assembly.Location).GetType(tests.FullName);
+		string home = Environment.GetEnvironmentVariable("HOME");
 		try
 		{
 			copy.GetMethod(step, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Invoke(null, args);
@@ -32,12 +33,19 @@ public static class GameRun
 		{
 			ExceptionDispatchInfo.Capture(e.InnerException).Throw();
 		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("HOME", home);
+		}
 	}
 
-	// Inside a new copy: the engine cleared, and the saves and the Steam cloud in the given folder.
+	// Inside a new copy: the engine cleared, and the saves and the Steam cloud in the given folder. The local save
+	// files go to My Games/ in the documents folder, which is HOME/Documents here.
 	public static void Folders(string dir)
 	{
 		Engine.Reset();
+		Directory.CreateDirectory(Path.Combine(dir, "Documents"));
+		Environment.SetEnvironmentVariable("HOME", dir);
 		Application.persistentDataPath = dir;
 		Steam.CloudFolder = Path.Combine(dir, "cloud");
 		Steam.Off = false;

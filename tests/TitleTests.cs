@@ -11,18 +11,9 @@ public class TitleTests : IDisposable
 	const string StartGame = "wait 30\npress Return\nwait 110\npress Return\n";
 
 	readonly string dir = Path.Combine(Path.GetTempPath(), "title-" + Guid.NewGuid().ToString("N"));
-	readonly string home = Environment.GetEnvironmentVariable("HOME");
-
-	// The local save files go to My Games/ in the documents folder, which is HOME/Documents here.
-	public TitleTests()
-	{
-		Directory.CreateDirectory(Path.Combine(dir, "Documents"));
-		Environment.SetEnvironmentVariable("HOME", dir);
-	}
 
 	public void Dispose()
 	{
-		Environment.SetEnvironmentVariable("HOME", home);
 		Directory.Delete(dir, true);
 	}
 
