@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Text;
+using CysaTra.Save;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -38,8 +39,8 @@ public class TitleTests : IDisposable
 	static string SavePath(string dir, bool steamOff)
 	{
 		return steamOff
-			? Path.Combine(dir, "Documents", "My Games", "Splasher", "AutoSave", "Save1", "save.dat")
-			: Path.Combine(dir, "cloud", "SplasherAutoSaveSave1");
+			? Path.Combine(dir, "Documents", "My Games", DataStore.GameName, "AutoSave", "Save1", "save.dat")
+			: Directory.GetFiles(Path.Combine(dir, "cloud"), "*AutoSaveSave1")[0];
 	}
 
 	static LevelData FirstLevel => GameData.Instance.GetLevelData(Hub.SceneName_FirstLevel);
