@@ -42,6 +42,7 @@ public class CameraForceAspect : MonoBehaviour
             nx = nx / sw;
             xgap = (1.0f - nx) / 2.0f;
             xpos = xgap;
+            ny = 1.0f;
         }
         else
         {
