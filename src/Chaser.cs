@@ -188,10 +188,10 @@ public class Chaser : GameActor
 		}
 
 		float elapsedTime = 0;
-		speedFactor = 0f;
+		speedFactor = accelerationDelay != 0f ? 0f : 1f;
 
 		// Min caps elapsedTime at accelerationDelay, so the exact comparison ends the loop. A zero
-		// delay skips the loop and leaves speedFactor at 0.
+		// delay skips the loop and applies the full speedFactor at once.
 		while(elapsedTime != accelerationDelay)
 		{
 			elapsedTime = Mathf.Min(elapsedTime + Time.deltaTime, accelerationDelay);
