@@ -104,6 +104,11 @@ namespace Rewired
 				get { return list.ToArray(); }
 			}
 
+			public int joystickCount
+			{
+				get { return list.FindAll(c => c.type == ControllerType.Joystick).Count; }
+			}
+
 			public Controller GetController(ControllerType type, int controllerId)
 			{
 				return list.Find(c => c.type == type && c.id == controllerId);

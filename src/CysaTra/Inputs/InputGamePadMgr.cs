@@ -168,7 +168,7 @@ namespace CysaTra.Inputs
 
         private static void ReInput_ControllerDisconnectedEvent(ControllerStatusChangedEventArgs obj)
         {
-            if( ReInput.players.allPlayerCount <= 0 )
+            if( ReInput.controllers.joystickCount <= 0 )
             {
                 if (OnNoControllerAvailable != null && OnNoControllerAvailable.GetInvocationList().Length > 0)
                     OnNoControllerAvailable();
@@ -653,8 +653,8 @@ namespace CysaTra.Inputs
         #region TemporalKludge
 
         /// <summary>
-        /// Reports the press that LateUpdate recorded for this name: 1, -1 or 0. Calling it again
-        /// in the same frame gives the same value, because nothing here clears consumable.
+        /// Reports the press of this frame for this name (a button's as LateUpdate recorded it): 1,
+        /// -1 or 0. Calling it again in the same frame gives the same value.
         /// </summary>
         public static int GetAxisDown(string AxisName)
         {
@@ -668,6 +668,16 @@ namespace CysaTra.Inputs
             // for cost nothing per frame.
             if (!axisDownDic.ContainsKey(AxisName))
                 axisDownDic.Add(AxisName, 0);
+
+            // An axis is read now and compared with the state LateUpdate kept last frame, so its
+            // press is reported on its own frame, not one frame late.
+            if (Array.IndexOf(GamepadButtonToString, AxisName) < 0)
+            {
+                float CurrAxis = GetAxisRaw(AxisName);
+                float AButtonThreshold = (AxisName == "LeftStickX" || AxisName == "LeftStickY") ? 0.05f : 0.3f;
+                int ValueCheck = CurrAxis > AButtonThreshold ? 1 : (CurrAxis < -AButtonThreshold ? -1 : 0);
+                return ValueCheck != axisDownDic[AxisName] ? ValueCheck : 0;
+            }
 
             if( consumedInputDown.ContainsKey( AxisName ) && consumedInputDown[AxisName].consumable )
             {
@@ -737,7 +747,7 @@ namespace CysaTra.Inputs
 
             }
 
-            // Only names that some caller has passed to GetAxisDown are tracked here. A name's
+            // Only names that some caller has passed to GetAxisDown are tracked here. A button name's
             // first GetAxisDown call returns 0, and tracking starts the following LateUpdate.
             foreach ( string A in axisKeys )
             {
@@ -806,7 +816,7 @@ namespace CysaTra.Inputs
                     }
                     ax.isdownnegative = ValueCheck == -1 ? true : false;
                     ax.isdownpositive = ValueCheck == 1 ? true : false;
-                    ax.consumable = false;
+                    ax.consumable = true;
                 }
                 else
                 {
