@@ -254,9 +254,9 @@ namespace CysaTra.Save
                     path = path + "/My Games/" + GameName + "/Save/" + SlotID;
                 }
 
-                // Only the folder is checked; a folder without save.dat makes the FileStream open
-                // throw instead of raising OnLoadError.
-                if (!Directory.Exists(path))
+                // Both the folder and save.dat are checked; if either is missing, OnLoadError is
+                // raised.
+                if (!Directory.Exists(path) || !File.Exists(path + "/save.dat"))
                 {
                     if (OnLoadError != null && OnLoadError.GetInvocationList().Length > 0) OnLoadError("ERR_SLOT_NOT_EXIST");
                     return;
