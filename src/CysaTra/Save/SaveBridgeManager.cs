@@ -57,6 +57,8 @@ namespace CysaTra.Save
 void Update()
 {
 	this.m_lock.WaitOne();
+	try
+	{
 	
 	// The list is copied and cleared first so each task runs exactly once per drain.
 	pTask[] tasksCopy = this.pTaskList.ToArray();
@@ -65,11 +67,15 @@ void Update()
 	foreach (pTask task in tasksCopy)
 	{
 		// Tasks run while the mutex is still held, so a task that enqueues from another thread
-		// blocks until this loop ends, and a throwing task skips ReleaseMutex.
+		// blocks until this loop ends; the mutex is released even if a task throws.
 		task();
 	}
 
+	}
+	finally
+	{
 	this.m_lock.ReleaseMutex();
+	}
 }
 
 void OnDestroy()
