@@ -22,6 +22,7 @@ public class ElectronicTrigger : Trigger
 	private SpriteRenderer spriteRenderer;
 
 	private UnlockFeedback[] unlockFeedbacks;
+	private bool finishing;
 	#endregion
 
 	#region properties
@@ -40,6 +41,8 @@ public class ElectronicTrigger : Trigger
 	public override void ResetActor()
 	{
 		base.ResetActor();
+		// The reset stopped any pending Coroutine_Finish, so a later Finish must run again.
+		finishing = false;
 		// Once the switch is set to NoReset, it stays broken across resets.
 		if(NoReset)
 			return;
@@ -176,10 +179,11 @@ public class ElectronicTrigger : Trigger
 
 	public virtual void Finish()
 	{
-		// Destroyed is only set at the end of Coroutine_Finish, so a call during the delay still
-		// starts a second coroutine.
-		if(Destroyed)
+		// Destroyed is only set at the end of Coroutine_Finish, so finishing guards calls made
+		// during the delay.
+		if(Destroyed || finishing)
 			return;
+		finishing = true;
 			
         // Callers here set RemainingLife to zero before calling, so this branch is for overrides
         // and outside callers only.
