@@ -40,6 +40,7 @@ public class EnemySpawner : GameActor
 	/// it leaves 0 and stops when it returns to 0.
 	/// </summary>
 	static public int AlertedSpawnerCount = 0;
+	bool alerted = false;
 	
 	// completion and checkpoint
 	ElectronicTrigger electroTrig;
@@ -95,6 +96,8 @@ public class EnemySpawner : GameActor
 	public override void ResetActor()
 	{
 		StopAllCoroutines();
+		// GM.SoftReset has already set AlertedSpawnerCount to 0 before any actor reset.
+		alerted = false;
 		// Runs before the NoReset check, so even a kept spawner stops emitting on reset.
 		EnableEmission = false;
 		
@@ -367,9 +370,12 @@ public class EnemySpawner : GameActor
 				StartCoroutine(CoroutineArenaMusicStart());
 			}
 			AlertedSpawnerCount ++;
+			alerted = true;
 		}
 		else
 		{
+			if(!alerted) return;
+			alerted = false;
 			// Clamped at 0, so an extra decrement cannot drive the count negative.
 			AlertedSpawnerCount = Mathf.Max(AlertedSpawnerCount-1, 0);
 			
