@@ -99,6 +99,7 @@ public class Essence : GameActor
             {
 				Collect();
 				Desapear();
+				Destroy(gameObject);
 			}
         }
     }
