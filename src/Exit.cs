@@ -26,6 +26,7 @@ public class Exit : GameActor {
 	public bool LevelEnded => endLevel != null;
 
 	void OnTriggerEnter(Collider col) {
+		if (LevelEnded) return;
 		GameActor.GM.AudioManager.PlayFX(GameActor.GD.HUDData.sfx_chronoEnd);
 		// Chrono runs show the end screen and stay in the level; other runs leave after saving.
 		if (ChronoHUD.IsInAChronoMode) {
