@@ -1738,7 +1738,7 @@ public class GameManager : MonoBehaviour, CheckpointListener
         float elapsedTime = 0;
 
         // elapsedTime is clamped to duration, so the loop ends exactly. The scale dips along a
-        // half sine to scale at the midpoint and returns to 1. slowmoCoroutine is not cleared when
+        // half sine to scale at the midpoint and returns to 1. slowmoCoroutine is cleared when
         // it ends.
         while (elapsedTime != duration)
         {
@@ -1749,6 +1749,8 @@ public class GameManager : MonoBehaviour, CheckpointListener
 
             yield return null;
         }
+
+        slowmoCoroutine = null;
     }
 
     // ----------------------------------------------------------------------------------------------------------------
