@@ -254,6 +254,7 @@ public static class LanguageMgr
         {
             LanguageMgr.Categories.Add(Category, new LanguageCategoryContainer());
         }
+        LoadIfKnown(Category, Lang);
         if (!LanguageMgr.Categories[Category].Sub_Entries.ContainsKey(Lang))
         {
             LanguageMgr.Categories[Category].Sub_Entries.Add(Lang, new LanguageCategoryEntry());
@@ -317,6 +318,7 @@ public static class LanguageMgr
         {
             LanguageMgr.Categories.Add(Category, new LanguageCategoryContainer());
         }
+        LoadIfKnown(Category, Lang);
         if (!LanguageMgr.Categories[Category].Sub_Entries.ContainsKey(Lang))
         {
             LanguageMgr.Categories[Category].Sub_Entries.Add(Lang, new LanguageCategoryEntry());
@@ -351,6 +353,12 @@ public static class LanguageMgr
         return true;
     }
 
+    private static void LoadIfKnown(string Category, string Lang)
+    {
+        if (!LanguageMgr.Categories[Category].Sub_Entries.ContainsKey(Lang) && Enum.IsDefined(typeof(GameLanguages), Lang))
+            LanguageMgr.LoadCategory(Category, (GameLanguages)Enum.Parse(typeof(GameLanguages), Lang));
+    }
+
     public static bool DeleteStringById(String Id, string Lang = null)
     {
         Lang = Lang == null ? LanguageMgr.GetCurrentLanguage() : Lang;
@@ -365,6 +373,7 @@ public static class LanguageMgr
         {
             LanguageMgr.Categories.Add(Category, new LanguageCategoryContainer());
         }
+        LoadIfKnown(Category, Lang);
         if (!LanguageMgr.Categories[Category].Sub_Entries.ContainsKey(Lang))
         {
             LanguageMgr.Categories[Category].Sub_Entries.Add(Lang, new LanguageCategoryEntry());
