@@ -427,9 +427,9 @@ public class Laser : GameActor {
 
 		// With no hit the beam runs the full GD.RaycastMaxDist.
 		dist = hit.collider ? hit.distance : GD.RaycastMaxDist;
-		// Skips the rest when neither position nor hit distance changed, which also leaves the box
+		// Skips the rest when neither position, rotation nor hit distance changed, which also leaves the box
 		// collider as it was.
-		if(prevPosition == transform.position && prevDist == dist)
+		if(prevPosition == transform.position && prevRotation == transform.rotation && prevDist == dist)
 			return;
 		prevDist = dist;
 
@@ -445,12 +445,12 @@ public class Laser : GameActor {
 		// The box spans from the origin to the hit, so its centre sits at half the distance; box
 		// size uses the raw hit distance without maxRadius.
 		if(box) {
-			boxSize.x = hit.distance;
+			boxSize.x = prevDist;
 			boxSize.y = box.size.y;
 			boxSize.z = box.size.z;
 			box.size = boxSize;
 
-			boxCenter.x = hit.distance / 2f;
+			boxCenter.x = prevDist / 2f;
 			boxCenter.y = box.center.y;
 			boxCenter.z = box.center.z;
 			box.center = boxCenter;
