@@ -32,7 +32,8 @@ public class MucusSpawner : GameActor
 
 	protected virtual void Update()
 	{
-		if (zone.PlayerInside && mucusList.Count < maxCount)
+		MucusSpawner root = RootSpawner();
+		if (zone.PlayerInside && root.mucusList.Count < root.maxCount)
 		{
 			spawnElapsedTime += Time.deltaTime;
 			if (spawnElapsedTime >= spawnRate)
@@ -42,6 +43,13 @@ public class MucusSpawner : GameActor
 				spawnElapsedTime = 0;
 			}
 		}
+	}
+
+	private MucusSpawner RootSpawner()
+	{
+		if (transform.parent && transform.parent.GetComponent<MucusSpawner>())
+			return transform.parent.GetComponent<MucusSpawner>().RootSpawner();
+		return this;
 	}
 
 	protected void RegisterMucus(Mucus m)
