@@ -92,7 +92,7 @@ public class MusicLayer
         {
             // When the intro ends, the main clip loops from then on; the saved loop flags are set
             // too so a restore keeps it looping.
-            if (!Audio.isPlaying)
+            if (!Audio.isPlaying && (Audio.volume != 0f || neverPause))
             {
                 Audio.clip = mainClip;
                 Audio.loop = true;
@@ -349,7 +349,7 @@ public class MusicLayer
                 if (neverPause)
                     Audio.volume = 0f;
                 else
-                    Audio.Stop();
+                    Stop();
             }
         }
         else
@@ -372,7 +372,7 @@ public class MusicLayer
                 if (neverPause)
                     Audio.volume = 0f;
                 else
-                    Audio.Stop();
+                    Stop();
             }
         }
     }
