@@ -445,9 +445,9 @@ public class PaintBullet : MonoBehaviour {
 		UpdateTargeting();
 
 		// Grow-in lasts 0.25s for antiwater and 0.15s for others; e.g. at 0.075s a normal shot is
-		// at half scale and half trail time. Once t reaches 1 the last values are kept.
+		// at half scale and half trail time. Once t reaches 1 the full values are set once, then kept.
 		float t = Mathf.Min(elapsedTime / (PaintType == PaintType.AntiWater ? 0.25f : 0.15f), 1f);
-		if (t != 1f) {
+		if (t != 1f || transform.localScale.x != targetScale) {
 			float s = targetScale * t;
 			_localScale.x = _localScale.y = _localScale.z = s;
 			transform.localScale = _localScale;
