@@ -24,7 +24,10 @@ public class ParticleTrigger : BoolTrigger
 			ps.Clear();
 		// Fast-forwards the system so it starts full instead of empty.
 		if(prewarmTime != 0f)
+		{
 			ps.Simulate(prewarmTime);
+			ps.Play();
+		}
 		if(val)
 			em.enabled = true;
 		else
