@@ -459,7 +459,8 @@ public class ScrollingMessage : GameActor, CheckpointListener {
 		if (localisedText.GetString() != string.Empty) text = localisedText.GetString();
 
 		// Text is split on '|'; numeric parts become sprites from spriteList, inserted as '#'
-		// placeholders; a literal '#' in plain text therefore also consumes a sprite.
+		// placeholders; once split, a literal '#' also consumes a sprite, while text with no '|'
+		// shows '#' as a letter.
 		string[] splitText = text.Split('|');
 		List<Sprite> splitSprites = null;
 
@@ -489,7 +490,7 @@ public class ScrollingMessage : GameActor, CheckpointListener {
 			for (int j = 0; j < letterCount; j++) {
 				int index = j + (i * letterCount);
 				Transform letterTransform;
-				if (j > text.Length - 1 || text[j] != '#') {
+				if (j > text.Length - 1 || text[j] != '#' || splitSprites == null) {
 					letterTransform = Instantiate(GD.PrefabScrollingLetter).transform;
 					letterTransform.GetComponent<TextMesh>().text = j < text.Length ? string.Empty + text[j] : " ";
 					letterTransform.GetComponent<TextMesh>().color = textColor;
