@@ -106,6 +106,7 @@ public class PlayerCamera : GameActor
 		CamShaker.transform.position = Vector3.zero;
 
 		transform.localRotation = Quaternion.identity;
+		TargetIsACamera = false;
 		target = PlayerController.Instance.transform;
 		targetPosition = target.transform.position;
 		targetTransitionCoroutine = null;
@@ -415,6 +416,13 @@ public class PlayerCamera : GameActor
 			elapsedTime				= Mathf.Min(elapsedTime + Time.deltaTime, transitionDuration);
 			Vector3 destination		= target.transform.position;
 			targetPosition			= Vector3.Lerp(entryPos, destination, elapsedTime / transitionDuration);
+			yield return null;
+		}
+
+		// With no loop the handle is stored after this returns, so wait one frame before clearing it.
+		if(transitionDuration <= 0.0f)
+		{
+			targetPosition			= target.transform.position;
 			yield return null;
 		}
 
