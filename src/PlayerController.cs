@@ -804,7 +804,7 @@ public class PlayerController : GameActor, CheckpointListener
             // state and the Grounded entry setup run first.
             lastDirection = (Vector3)initialDirection;
             State = PlayerState.Grounded;
-            TeleportTo(lastCheckpoint.PlayerPosition);
+            TeleportTo(lastCheckpoint != null ? lastCheckpoint.PlayerPosition : initialPosition);
             Velocity = Vector3.zero;
             GD.FeedbackData.PlayerRespawn.Play(transform.position);
             // Force immediate position update after respawn
@@ -1853,14 +1853,14 @@ public class PlayerController : GameActor, CheckpointListener
             else if (this.OnWall == -1 & hitLeft)
             {
                 MovingObject mo = this.wallCollider.GetComponentInParent<MovingObject>();
-                if (mo && mo.Delta.x < 0.02f)
+                if (mo && mo.Delta.x < -0.02f)
                 {
                     this.crusher = this.wallCollider;
                     Die();
                     return;
                 }
                 MovingObject a = this.left_middleHit.collider.GetComponentInParent<MovingObject>();
-                if (a && a.Delta.x > -0.02f)
+                if (a && a.Delta.x > 0.02f)
                 {
                     this.crusher = this.left_middleHit.collider;
                     Die();
