@@ -47,7 +47,8 @@ public class PlayerDetectZone : Trigger
 	}
 	void OnTriggerExit()
 	{
-		SetPlayerIn(false);
+		if (PlayerInside && !colliderComponent.bounds.Contains(PlayerController.Instance.transform.position))
+			SetPlayerIn(false);
 	}
 	protected override void OnTriggerEnter(Collider col)
 	{
