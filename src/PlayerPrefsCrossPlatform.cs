@@ -114,6 +114,8 @@ public static class PlayerPrefsCrossPlatform
             {
                 // With no save file, storage starts empty and counts as ready at once.
                 ReloadingInProgress = false;
+                DataStore.OnAutosaveLoad -= DataStore_OnAutosaveLoad;
+                DataStore.OnLoadError -= DataStore_OnLoadError;
                 PlayerPrefsReady = true;
 
                 PlayerPrefs = new Dictionary<string, string>();
@@ -151,6 +153,9 @@ public static class PlayerPrefsCrossPlatform
 
     public static void Save()
     {
+        if (!IsPlayerPrefsReady())
+            return;
+
         CrossPlatformPlayerPrefData data = new CrossPlatformPlayerPrefData();
         data.PlayerPrefs = PlayerPrefs;
         DataStore.AutoSaveSilently(data, "PlayerPrefs");
@@ -181,6 +186,10 @@ public static class PlayerPrefsCrossPlatform
 
     public static void DeleteAll()
     {
+        EnsureStorage();
+        if (!IsPlayerPrefsReady())
+            return;
+
         PlayerPrefs.Clear();
         Save();
     }
