@@ -47,7 +47,7 @@ public class SauceMachine : GameActor
             p = PaintType.StickyPaint;
         else if (button == InputGamepadButton.Menu && bouncyPaint)
             p = PaintType.BouncyPaint;
-        else if(button == InputGamepadButton.AltAction)
+        else if(button == InputGamepadButton.AltAction && water)
             p = PaintType.Water;
         else return null;
 
