@@ -170,7 +170,7 @@ public class Shooter : Sentinel {
 				}
 				
 				// anounce
-				if(!anounce_em.enabled && elapsedTime > LockDelay - 0.5f)
+				if(!anounce_em.enabled && elapsedTime > Mathf.Max(0f, LockDelay - 0.5f))
 				{
 					PlayFeedback_Attack();
 					anounce_em.enabled = true;
