@@ -89,6 +89,8 @@ public class UILeaderboard : MonoBehaviour
 			// Rapid board changes restart the delay, so only the last selected board sends a
 			// query.
 			if (AskLBRT != null) { StopCoroutine(AskLBRT); }
+			if (AskPage != null) { StopCoroutine(AskPage); AskPage = null; }
+			if (AskFilter != null) { StopCoroutine(AskFilter); AskFilter = null; }
 			// Each board change starts with the own-rank query. The page query follows only once
 			// that reply arrives.
 			AskLBRT = StartCoroutine(DelayedAskForLB());
