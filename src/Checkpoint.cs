@@ -44,7 +44,8 @@ public class Checkpoint : PlayerDetectZone
 	{
 		foreach (Checkpoint c in GameManager.Instance.checkPoints)
 		{
-			c.CheckpointReached += new OnCheckpointReached(l.OnCheckpoint);
+			if (c)
+				c.CheckpointReached += new OnCheckpointReached(l.OnCheckpoint);
 		}
 	}
 
