@@ -137,4 +137,85 @@ public class LevelTests
 		Assert.Equal(GameData.Instance.Splasherdata.CollectableCount, GameManager.Instance.StarManager.CurrentScore);
 		Assert.False(GameManager.Instance.VictimManager.FullScore);
 	}
+
+	[Fact]
+	public void RestingWallsOnEitherSideCrushNobody()
+	{
+		GameRun.Start(typeof(LevelTests), nameof(WalkIntoRestingWalls), GameRun.NewDir());
+	}
+
+	// Two moving walls at rest beside the player: walking into the right one, then the left one, kills nobody.
+	static void WalkIntoRestingWalls(string dir)
+	{
+		Level(dir, "A1");
+		Vector3 p = Player.transform.position;
+		foreach (float side in new[] { -1.8f, 1.8f })
+		{
+			GameObject wall = new GameObject("MovingWall");
+			wall.tag = GameManager.TAG_BASIC;
+			wall.layer = LayerMask.NameToLayer("Tile_Collision");
+			wall.transform.position = new Vector3(p.x + side, p.y + 3f, 0f);
+			wall.AddComponent<BoxCollider>().size = new Vector3(2f, 6f, 1f);
+			wall.AddComponent<MovingObject>();
+		}
+		Engine.Frames(5);
+		foreach (KeyCode key in new[] { KeyCode.RightArrow, KeyCode.LeftArrow })
+		{
+			Input.SetKey(key, true);
+			for (int f = 0; f < 40; f++)
+			{
+				Engine.Frame();
+				Assert.True(Player.SpriteRenderer.enabled);
+			}
+			Input.SetKey(key, false);
+		}
+	}
+
+	[Fact]
+	public void WithoutAFirstCheckpointADeathBringsThePlayerBackToTheStart()
+	{
+		GameRun.Start(typeof(LevelTests), nameof(DieWithoutAFirstCheckpoint), GameRun.NewDir());
+	}
+
+	// A level whose first checkpoint slot is empty starts the player where he stands; a death brings him back there.
+	static void DieWithoutAFirstCheckpoint(string dir)
+	{
+		GameRun.Folders(dir);
+		Scenes.Register();
+		Engine.RegisterScene(2, "A1", () =>
+		{
+			LevelScene.Build();
+			GameManager.Instance.checkPoints[0].gameObject.SetActive(false);
+			GameManager.Instance.checkPoints[0] = null;
+			PlayerController.Instance.transform.position = new Vector3(LevelScene.StartX, 2f, 0f);
+		});
+		SceneManager.LoadScene(0);
+		Engine.Frames(20);
+		SceneManager.LoadScene("A1");
+		Engine.Frames(150);
+		Vector3 start = Player.transform.position;
+		Hold(KeyCode.RightArrow, 30);
+		Assert.True(Player.transform.position.x > start.x + 1f);
+		Player.Die();
+		Engine.Frames(300);
+		Assert.Equal(PlayerState.Grounded, Player.State);
+		Assert.Equal(start.x, Player.transform.position.x, 0.5f);
+	}
+
+	[Fact]
+	public void TheCameraFollowsThePlayerAgainAfterAnInstantReturnToHim()
+	{
+		GameRun.Start(typeof(LevelTests), nameof(InstantReturnOfTheCamera), GameRun.NewDir());
+	}
+
+	// A return to the player with no transition: the camera then follows him as he walks.
+	static void InstantReturnOfTheCamera(string dir)
+	{
+		Level(dir, "A1");
+		PlayerCamera.Instance.TargetPlayerController(0f);
+		Engine.Frames(5);
+		Hold(KeyCode.RightArrow, 90);
+		Engine.Frames(2);
+		Assert.Equal(Player.transform.position.x, PlayerCamera.Instance.TargetPosition.x, 0.5f);
+	}
 }
