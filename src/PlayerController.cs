@@ -42,7 +42,7 @@ public class PlayerController : GameActor, CheckpointListener
 
     public ControllerData CD;
 
-    private CapsuleCollider ayy;
+    private CapsuleCollider _capsule;
 
     private BoxCollider box;
 
@@ -70,7 +70,7 @@ public class PlayerController : GameActor, CheckpointListener
 
     private Checkpoint lastCheckpoint;
 
-    private SpriteRenderer ayz;
+    private SpriteRenderer _spriteRenderer;
 
     // Representing full body animations
     private Animator animator;
@@ -78,9 +78,9 @@ public class PlayerController : GameActor, CheckpointListener
     // Representing rigged body parts
     private Animator backpackAnimator;
 
-    private Transform aza;
+    private Transform _rewardTransform;
 
-    private Rigidbody azb;
+    private Rigidbody _body;
 
     private GameObject trail;
 
@@ -101,7 +101,7 @@ public class PlayerController : GameActor, CheckpointListener
 
     private Collider ceilingCollider;
 
-    private DeadPotato azc;
+    private DeadPotato _deathPotato;
 
     private Collider killedByLiquid;
 
@@ -132,7 +132,7 @@ public class PlayerController : GameActor, CheckpointListener
 
     private float fallElapsedTime;
 
-    private short azd;
+    private short _onWall;
 
     private bool wallTopStick;
 
@@ -158,7 +158,7 @@ public class PlayerController : GameActor, CheckpointListener
 
     private bool freezeJump;
 
-    private Animator aze;
+    private Animator _gunObject;
 
     private SpriteRenderer canonSprite;
 
@@ -170,7 +170,7 @@ public class PlayerController : GameActor, CheckpointListener
 
     private Transform gunPivot;
 
-    private SauceMachine azf;
+    private SauceMachine _machine;
 
     private Vector3 gunProjectileAnchor;
 
@@ -188,9 +188,9 @@ public class PlayerController : GameActor, CheckpointListener
 
     private bool geyserfromBottom;
 
-    private bool azg;
+    private bool _cheatFly;
 
-    private bool azh;
+    private bool _cheatInvincible;
 
     private Animator reticule;
 
@@ -239,7 +239,7 @@ public class PlayerController : GameActor, CheckpointListener
 
     private int __optimRate;
 
-    private bool azi;
+    private bool _keepAnimSpeedToOne;
 
     private float idleTime;
     private float idleTime_sonic;
@@ -288,8 +288,8 @@ public class PlayerController : GameActor, CheckpointListener
 
     public CapsuleCollider Capsule
     {
-        get { return ayy; }
-        private set { ayy = value; }
+        get { return _capsule; }
+        private set { _capsule = value; }
     }
 
     public BoxCollider Box
@@ -624,20 +624,20 @@ public class PlayerController : GameActor, CheckpointListener
 
     public SpriteRenderer SpriteRenderer
     {
-        get { return ayz; }
-        private set { ayz = value; }
+        get { return _spriteRenderer; }
+        private set { _spriteRenderer = value; }
     }
 
     public Transform RewardTransform
     {
-        get { return aza; }
-        private set { aza = value; }
+        get { return _rewardTransform; }
+        private set { _rewardTransform = value; }
     }
 
     public Rigidbody Body
     {
-        get { return azb; }
-        private set { azb = value; }
+        get { return _body; }
+        private set { _body = value; }
     }
 
     private TrailAnchor CurrenTrailAnchor
@@ -659,8 +659,8 @@ public class PlayerController : GameActor, CheckpointListener
 
     public DeadPotato DeathPotato
     {
-        get { return azc; }
-        private set { azc = value; }
+        get { return _deathPotato; }
+        private set { _deathPotato = value; }
     }
 
     public PaintType PaintGround
@@ -690,8 +690,8 @@ public class PlayerController : GameActor, CheckpointListener
 
     public short OnWall
     {
-        get { return azd; }
-        private set { azd = value; }
+        get { return _onWall; }
+        private set { _onWall = value; }
     }
 
     public bool TouchesWall
@@ -735,8 +735,8 @@ public class PlayerController : GameActor, CheckpointListener
 
     public Animator GunObject
     {
-        get { return aze; }
-        private set { aze = value; }
+        get { return _gunObject; }
+        private set { _gunObject = value; }
     }
 
     public void DisplayCanon(bool yes)
@@ -751,8 +751,8 @@ public class PlayerController : GameActor, CheckpointListener
 
     public SauceMachine Machine
     {
-        get { return azf; }
-        private set { azf = value; }
+        get { return _machine; }
+        private set { _machine = value; }
     }
 
     public Vector3 GunProjectileAnchor
@@ -779,14 +779,14 @@ public class PlayerController : GameActor, CheckpointListener
 
     public bool cheatFly
     {
-        get { return azg; }
-        private set { azg = value; }
+        get { return _cheatFly; }
+        private set { _cheatFly = value; }
     }
 
     public bool cheatInvincible
     {
-        get { return azh; }
-        private set { azh = value; }
+        get { return _cheatInvincible; }
+        private set { _cheatInvincible = value; }
     }
 
     public bool Invincible
@@ -2554,8 +2554,8 @@ public class PlayerController : GameActor, CheckpointListener
 
     public bool KeepAnimSpeedToOne
     {
-        get { return this.azi; }
-        set { this.azi = value; }
+        get { return this._keepAnimSpeedToOne; }
+        set { this._keepAnimSpeedToOne = value; }
     }
 
     public void UpdateAnimation()
@@ -2566,11 +2566,11 @@ public class PlayerController : GameActor, CheckpointListener
             animator.SetFloat("AnimationSpeed", 0f);
             return;
         }
-        float speedForVelocity = Mathf.Abs(Velocity.x);
-        float maniaOfVelocity = Mathf.Abs(Velocity.y);
+        float horizontalSpeed = Mathf.Abs(Velocity.x);
+        float verticalSpeed = Mathf.Abs(Velocity.y);
         // Animation plays faster with speed: at RunSpeed it plays at 1.5×. On a wall the vertical
         // speed is used. On sticky ground, or when forced, it plays at 1.
-        animator.SetFloat("AnimationSpeed", !this.KeepAnimSpeedToOne && (GameManager.LockControl != LockControlType.FreezeAll) && (paint_Ground != PaintType.StickyPaint) ? 1f + 0.5f * ((State == PlayerState.StuckToWall) ? maniaOfVelocity / CD.RunSpeed : speedForVelocity / CD.RunSpeed) : 1f);
+        animator.SetFloat("AnimationSpeed", !this.KeepAnimSpeedToOne && (GameManager.LockControl != LockControlType.FreezeAll) && (paint_Ground != PaintType.StickyPaint) ? 1f + 0.5f * ((State == PlayerState.StuckToWall) ? verticalSpeed / CD.RunSpeed : horizontalSpeed / CD.RunSpeed) : 1f);
         GunObject.Play((Machine.RequestedShootAvailable(shootButtonPressed)) ? "Shoot" : "Idle");
 
         if (gettingPower != PaintType.None)
@@ -2588,7 +2588,7 @@ public class PlayerController : GameActor, CheckpointListener
         else switch (State)
             {
                 case PlayerState.Grounded:
-                    animator.SetFloat("HorizontalVelocity", speedForVelocity);
+                    animator.SetFloat("HorizontalVelocity", horizontalSpeed);
                     animator.SetFloat("VerticalVelocity", Velocity.y);
                     animator.SetBool("StickyGround", paint_Ground == PaintType.StickyPaint);
                     if (Velocity != Vector3.zero)
@@ -2632,13 +2632,13 @@ public class PlayerController : GameActor, CheckpointListener
                     break;
 
                 case PlayerState.Jumping:
-                    animator.SetFloat("HorizontalVelocity", speedForVelocity);
+                    animator.SetFloat("HorizontalVelocity", horizontalSpeed);
                     animator.SetFloat("VerticalVelocity", Velocity.y);
                     animator.SetBool("Bouncing", ((jumpOrientation != 0) && (jumpOrientation != lastDirection.x)));
                     break;
 
                 case PlayerState.Falling:
-                    animator.SetFloat("HorizontalVelocity", speedForVelocity);
+                    animator.SetFloat("HorizontalVelocity", horizontalSpeed);
                     animator.SetFloat("VerticalVelocity", Velocity.y);
                     animator.SetBool("Bouncing", (Velocity.y > 0f));
                     break;
@@ -2649,12 +2649,12 @@ public class PlayerController : GameActor, CheckpointListener
                     break;
 
                 case PlayerState.StuckToCeiling:
-                    animator.SetFloat("HorizontalVelocity", speedForVelocity);
+                    animator.SetFloat("HorizontalVelocity", horizontalSpeed);
                     break;
 
                 case PlayerState.WallBouncing:
                 case PlayerState.GroundBouncing:
-                    animator.SetFloat("HorizontalVelocity", speedForVelocity);
+                    animator.SetFloat("HorizontalVelocity", horizontalSpeed);
                     animator.SetFloat("VerticalVelocity", Velocity.y);
                     break;
             }
@@ -2800,20 +2800,20 @@ public class PlayerController : GameActor, CheckpointListener
     {
         while (true)
         {
-            bool palp;
+            bool steadyInput;
 
             if (this.State == PlayerState.StuckToWall)
             {
                 // The input is steady when the stick is held in the same direction as last frame:
                 // vertically on walls, horizontally elsewhere.
-                palp = (this.leftJoystickAxis.y != 0f) && ((this.oldLeftJoyDir.y == this.leftJoystickSign.y));
+                steadyInput = (this.leftJoystickAxis.y != 0f) && ((this.oldLeftJoyDir.y == this.leftJoystickSign.y));
             }
-            else palp = (this.leftJoystickAxis.x != 0f) && ((this.oldLeftJoyDir.x == this.leftJoystickSign.x));
+            else steadyInput = (this.leftJoystickAxis.x != 0f) && ((this.oldLeftJoyDir.x == this.leftJoystickSign.x));
 
             // In wind, the sprint resets to 1 in the air unless the input is steady. Otherwise the
             // sprint grows towards CD.SprintFactor while input is held and decays back to 1 at
             // SprintAcceleration per second.
-            if ((!palp) && (this.State != PlayerState.Grounded) && (this.State != PlayerState.StuckToWall) && (this.State != PlayerState.StuckToCeiling) && (this.OnWind)) this._sprintFactor = 1f;
+            if ((!steadyInput) && (this.State != PlayerState.Grounded) && (this.State != PlayerState.StuckToWall) && (this.State != PlayerState.StuckToCeiling) && (this.OnWind)) this._sprintFactor = 1f;
             else this._sprintFactor = (this.State == PlayerState.StuckToWall) ? ((this.leftJoystickAxis.y != 0f) ? Mathf.Min(this._sprintFactor + Time.deltaTime * CD.SprintAcceleration, CD.SprintFactor) : Mathf.Max(this._sprintFactor - Time.deltaTime * CD.SprintAcceleration, 1f)) : ((this.leftJoystickAxis.x != 0f) ? Mathf.Min(this._sprintFactor + Time.deltaTime * CD.SprintAcceleration, CD.SprintFactor) : Mathf.Max(this._sprintFactor - Time.deltaTime * CD.SprintAcceleration, 1f));
             yield return 0;
         }
