@@ -88,7 +88,7 @@ public class CameraShaker : GameActor
                 // Vertical shake amplitude scales with the camera's z distance times the
                 // multiplier.
                 TweenParms parms = new TweenParms().Prop("localPosition", new Vector3(0f, -transform.localPosition.z * shakeParams.DistanceMultiplier, 0f), true).UpdateType(UpdateType.Update);
-                s.tweener = HOTween.Shake((object)s.transform, shakeParams.Duration, parms, shakeParams.Amplitude, shakeParams.Period);
+                s.tweener = HOTween.Shake(s.transform, shakeParams.Duration, parms, shakeParams.Amplitude, shakeParams.Period);
                 s.tweener.autoKillOnComplete = true;
                 shakeSlots[i] = s;
                 // Uses the first free slot only; with all ten busy the shake is dropped.

@@ -159,7 +159,7 @@ public class Fly : Sentinel
 			elapsedTime += Time.deltaTime;
 
 			// Swings direction by up to NoiseAngle degrees along a sine wave over NoisePeriod.
-			noisedDirection = Quaternion.AngleAxis((float)(GameActor.GD.FlyData.NoiseAngle * Mathf.Sin((2 * Mathf.PI) * (elapsedTime / GameActor.GD.FlyData.NoisePeriod))), Vector3.forward) * direction;
+			noisedDirection = Quaternion.AngleAxis(GameActor.GD.FlyData.NoiseAngle * Mathf.Sin((2 * Mathf.PI) * (elapsedTime / GameActor.GD.FlyData.NoisePeriod)), Vector3.forward) * direction;
 			noisedDirection.Normalize();
 			
 			if(elapsedTime >= GameActor.GD.FlyData.NoisePeriod)

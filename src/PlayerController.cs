@@ -802,7 +802,7 @@ public class PlayerController : GameActor, CheckpointListener
         if(!ArenaVortex.ResetAtVortex){
             // The state is reset to Grounded before teleporting, so the exit cleanup of the death
             // state and the Grounded entry setup run first.
-            lastDirection = (Vector3)initialDirection;
+            lastDirection = initialDirection;
             State = PlayerState.Grounded;
             TeleportTo(lastCheckpoint != null ? lastCheckpoint.PlayerPosition : initialPosition);
             Velocity = Vector3.zero;
@@ -1948,7 +1948,7 @@ public class PlayerController : GameActor, CheckpointListener
 
         // The player is placed flush against the wall: the hit point plus half the box width on
         // the open side.
-        this.Position(this.hitInfos.point.x + (float)this.OnWall * this.box.bounds.extents.x, this.transform.position.y);
+        this.Position(this.hitInfos.point.x + this.OnWall * this.box.bounds.extents.x, this.transform.position.y);
 
         float paintExtend= this.box.bounds.size.y + CD.CeilingOffset;
 
@@ -2001,8 +2001,8 @@ public class PlayerController : GameActor, CheckpointListener
             }
             // Probe the wall just above the head and at the feet for surfaces that can hold sticky
             // paint. NoPaint and bouncy surfaces do not count.
-            bool topStickable = GameManager.CheapSphereCast(((this.OnWall == 1) ? this.BoxTopRight : this.BoxTopLeft) + Vector3.up * (CD.CeilingOffset - 0.25f), 0.25f, Vector3.left * (float)this.OnWall, out topHit, CD.WallMargin + this.box.bounds.size.x, GameManager.LM_COLLISIONS_NO_CROSSABLE) && ((this.topHit.collider.tag != "NoPaint") && (this.topHit.collider.tag != "Bouncy"));
-            bool bottomStickable = GameManager.CheapSphereCast((this.OnWall == 1) ? this.BoxBottomRight : this.BoxBottomLeft, 0.25f, Vector3.left * (float)this.OnWall, out bottomHit, CD.WallMargin + this.box.bounds.size.x, GameManager.LM_COLLISIONS_NO_CROSSABLE) && ((this.bottomHit.collider.tag != "NoPaint") && (this.bottomHit.collider.tag != "Bouncy"));
+            bool topStickable = GameManager.CheapSphereCast(((this.OnWall == 1) ? this.BoxTopRight : this.BoxTopLeft) + Vector3.up * (CD.CeilingOffset - 0.25f), 0.25f, Vector3.left * this.OnWall, out topHit, CD.WallMargin + this.box.bounds.size.x, GameManager.LM_COLLISIONS_NO_CROSSABLE) && ((this.topHit.collider.tag != "NoPaint") && (this.topHit.collider.tag != "Bouncy"));
+            bool bottomStickable = GameManager.CheapSphereCast((this.OnWall == 1) ? this.BoxBottomRight : this.BoxBottomLeft, 0.25f, Vector3.left * this.OnWall, out bottomHit, CD.WallMargin + this.box.bounds.size.x, GameManager.LM_COLLISIONS_NO_CROSSABLE) && ((this.bottomHit.collider.tag != "NoPaint") && (this.bottomHit.collider.tag != "Bouncy"));
 
             if (GameManager.IsSticky(this.paint_Wall) && ((bottomStickable || topStickable || this.wallTopStick || this.wallBottomStick || (this.State == PlayerState.Grounded))))
             {

@@ -214,7 +214,7 @@ public class Shooter : Sentinel {
 		base.Exit_Idle(newState);
 		
 		// Sets the heading from the aim side, taking the other sign when OnWall is non-zero.
-		direction.x = ((int)OnWall == 0)? -Mathf.Sign(sight.x) : Mathf.Sign(sight.x);
+		direction.x = (OnWall == 0)? -Mathf.Sign(sight.x) : Mathf.Sign(sight.x);
 	}
 	protected override void Enter_Dead()
 	{

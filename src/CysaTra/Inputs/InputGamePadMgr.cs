@@ -397,9 +397,7 @@ namespace CysaTra.Inputs
         public static int GetNormalizedAxisRaw(string AxisName)
         {
             float AxisValue = GetAxisRaw(AxisName);
-            int value = AxisValue > 0.3f ? 1 : (AxisValue < -0.3f ? -1 : 0);
-
-            return value;
+            return AxisValue > 0.3f ? 1 : (AxisValue < -0.3f ? -1 : 0);
         }
         /// <summary>
         /// This is decided by the platform alone, never by the connected device.

@@ -324,7 +324,7 @@ namespace CysaTra.Leaderboards
 
                 NewStatus.Value = PlatformSpecific.Steam.SteamCore.instance.GetStat("AchievementProgress_" + achievementId);
                 // Steam gives progress as a 0 to 1 fraction; 0.42 becomes 42.
-                NewStatus.ProgressionPercentage = (ushort)((float)(progress * 100));
+                NewStatus.ProgressionPercentage = (ushort)(progress * 100);
 
                 
 
