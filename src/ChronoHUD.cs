@@ -107,8 +107,7 @@ public class ChronoHUD : HUDLayer, CheckpointListener
             Checkpoint.Register(this);
 
 
-        // The level total is written as a literal 22 here, not read from the level data.
-        levelName.text = Data.locaStr_level.GetString() + " " + GameActor.GD.GetLevelNumber(GameActor.GD.CurrentLevelMetaData) + "/" + 22 + " - " + GameActor.GD.CurrentLevelMetaData.LevelName.GetString();
+        levelName.text = Data.locaStr_level.GetString() + " " + GameActor.GD.GetLevelNumber(GameActor.GD.CurrentLevelMetaData) + "/" + LevelData.LevelCount + " - " + GameActor.GD.CurrentLevelMetaData.LevelName.GetString();
 
         // Per-level current times are cleared for every level except the hub, before any
         // checkpoint can record into them.

@@ -130,7 +130,7 @@ public class GameAchievements {
 	public void Check_02 () {
 		if (GameManager.Mode != GameMode.Standard)
 			return;
-		if (GameData.Instance.CurrentLevelData.GetRescuedSplashersCount() == 7)
+		if (GameData.Instance.CurrentLevelData.GetRescuedSplashersCount() == VictimeManager.SplasherCount)
 			UnlockAchievement(2);
 	}
 

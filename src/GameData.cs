@@ -828,7 +828,7 @@ public class GameData : ScriptableObject
 	public int GetTotalSplashersToRescueInGame()
     {
 		// Every level is counted as having exactly 7 splashers to rescue.
-		return LevelMetaDataList.Count * 7;
+		return LevelMetaDataList.Count * VictimeManager.SplasherCount;
     }
 
 	public static float StringTimeToSeconds(string time)

@@ -1590,15 +1590,15 @@ public class GameManager : MonoBehaviour, CheckpointListener
                         continue;
                     // Tagged bouncy or sticky colliders without an overlay count as solid paint
                     // over their whole overlap, using a fixed 32-px tile grid.
-                    paintLeft = (int)((posToCheck.x - c.bounds.min.x) / c.bounds.size.x * 32 /*Tile Pixel Size / tilemap don't have overlayMaskTexture*/) - dataSizeX / 2;
-                    paintUp = (int)((posToCheck.y - c.bounds.min.y) / c.bounds.size.y * 32 /*Tile Pixel Size / tilemap don't have overlayMaskTexture*/) - dataSizeY / 2;
+                    paintLeft = (int)((posToCheck.x - c.bounds.min.x) / c.bounds.size.x * TILE_PIXEL_SIZE /*tilemap don't have overlayMaskTexture*/) - dataSizeX / 2;
+                    paintUp = (int)((posToCheck.y - c.bounds.min.y) / c.bounds.size.y * TILE_PIXEL_SIZE /*tilemap don't have overlayMaskTexture*/) - dataSizeY / 2;
 
                     dataWidth = dataSizeX;
                     dataHeight = dataSizeY;
                     overlapMinX = Mathf.Max(0, paintLeft);
                     overlapMinY = Mathf.Max(0, paintUp);
-                    overlapMaxX = Mathf.Min(32 /*Tile Pixel Size / tilemap don't have overlayMaskTexture*/, paintLeft + dataWidth);
-                    overlapMaxY = Mathf.Min(32/*Tile Pixel Size / tilemap don't have overlayMaskTexture*/, paintUp + dataHeight);
+                    overlapMaxX = Mathf.Min(TILE_PIXEL_SIZE /*tilemap don't have overlayMaskTexture*/, paintLeft + dataWidth);
+                    overlapMaxY = Mathf.Min(TILE_PIXEL_SIZE /*tilemap don't have overlayMaskTexture*/, paintUp + dataHeight);
 
                     if (overlapMinX >= overlapMaxX || overlapMinY >= overlapMaxY)
                         continue;

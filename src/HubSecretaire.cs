@@ -386,7 +386,7 @@ public class HubSecretaire : GameActor
             level++;
 
             // Steps through levels 1 to 22 in turn; the board id is level + 30.
-            if (level > 22)
+            if (level > LevelData.LevelCount)
             {
                 level = 1;
             }
@@ -404,7 +404,7 @@ public class HubSecretaire : GameActor
                 {
                     string[] strings = timeAttackStrings[0].GetString().Split('|');
 
-                    textFromLeaderboard = strings[0] + GD.HUDData.locaStr_level.GetString() +" " + level + "/" + 22 + " - " + GD.LevelMetaDataList[level-1].LevelName.GetString() + strings[1] + "#"
+                    textFromLeaderboard = strings[0] + GD.HUDData.locaStr_level.GetString() +" " + level + "/" + LevelData.LevelCount + " - " + GD.LevelMetaDataList[level-1].LevelName.GetString() + strings[1] + "#"
                         + ranks[0].Rank + strings[2];
                 }
             }
@@ -420,7 +420,7 @@ public class HubSecretaire : GameActor
                     string[] strings = timeAttackStrings[1].GetString().Split('|');
 
                     Core.GetFriendlyNameForUser(ranks[0].User, (name) => {
-                        textFromLeaderboard = strings[0] + name + strings[1] + GD.HUDData.locaStr_level.GetString() + " " + level + "/" + 22 + " - " + GD.LevelMetaDataList[level - 1].LevelName.GetString() + strings[2];
+                        textFromLeaderboard = strings[0] + name + strings[1] + GD.HUDData.locaStr_level.GetString() + " " + level + "/" + LevelData.LevelCount + " - " + GD.LevelMetaDataList[level - 1].LevelName.GetString() + strings[2];
                     });
                 }
             }
@@ -436,7 +436,7 @@ public class HubSecretaire : GameActor
                     string[] strings = timeAttackStrings[2].GetString().Split('|');
 
                     Core.GetFriendlyNameForUser(ranks[0].User, (name) => {
-                        textFromLeaderboard = name + strings[1] + GD.HUDData.locaStr_level.GetString() + " " + level + "/" + 22 + " - " + GD.LevelMetaDataList[level - 1].LevelName.GetString() + strings[2];
+                        textFromLeaderboard = name + strings[1] + GD.HUDData.locaStr_level.GetString() + " " + level + "/" + LevelData.LevelCount + " - " + GD.LevelMetaDataList[level - 1].LevelName.GetString() + strings[2];
                     });
                 }
             }

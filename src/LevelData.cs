@@ -27,9 +27,9 @@ public class LevelData {
 	float[] currentTimes;
 
 	public LevelData () {
-		ActualRescuedSplashers = new bool[7];
-		SpeedrunRescuedSplashers = new bool[7];
-		for (int i = 0; i < 7; i++) {
+		ActualRescuedSplashers = new bool[VictimeManager.SplasherCount];
+		SpeedrunRescuedSplashers = new bool[VictimeManager.SplasherCount];
+		for (int i = 0; i < VictimeManager.SplasherCount; i++) {
 			ActualRescuedSplashers[i] = false;
 			SpeedrunRescuedSplashers[i] = false;
 		}
@@ -72,7 +72,7 @@ public class LevelData {
 
 	public void ReinitSpeedrunData() {
 		SpeedrunState = HubDoorState.Locked;
-		for (int i = 0; i < 7; i++) {
+		for (int i = 0; i < VictimeManager.SplasherCount; i++) {
 			SpeedrunRescuedSplashers[i] = false;
 		}
 	}

@@ -83,9 +83,9 @@ public class UILeaderboard : MonoBehaviour
 			_page = 0;
 			// Boards 1 to 22 are levels and show the level name from LevelMetaDataList[id-1].
 			// Boards 23 to 25 are modes, with id 23 mapping to ModeStrings[2].
-			txt_boardName.text = _boardID <= 22
-				? " - " + GameData.Instance.HUDData.ModeStrings[1].GetString() + " - \n" + locaLevelStr.GetString() + " " + _boardID + "/" + 22 + " : " + GameData.Instance.LevelMetaDataList[_boardID - 1].LevelName.GetString()
-				: GameData.Instance.HUDData.ModeStrings[_boardID - 22 + 1].GetString();
+			txt_boardName.text = _boardID <= LevelData.LevelCount
+				? " - " + GameData.Instance.HUDData.ModeStrings[1].GetString() + " - \n" + locaLevelStr.GetString() + " " + _boardID + "/" + LevelData.LevelCount + " : " + GameData.Instance.LevelMetaDataList[_boardID - 1].LevelName.GetString()
+				: GameData.Instance.HUDData.ModeStrings[_boardID - LevelData.LevelCount + 1].GetString();
 			// Rapid board changes restart the delay, so only the last selected board sends a
 			// query.
 			if (AskLBRT != null) { StopCoroutine(AskLBRT); }
