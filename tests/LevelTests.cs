@@ -16,11 +16,13 @@ public class LevelTests
 		Program.Main(new string[0]);
 	}
 
-	// The title initializes the game data as before any start; then the level is loaded by its name.
-	static void Level(string dir, string scene)
+	// The title initializes the game data as before any start; then the level is loaded by its name. A test may
+	// register its own setup of a scene in between.
+	static void Level(string dir, string scene, Action registerScenes = null)
 	{
 		GameRun.Folders(dir);
 		Scenes.Register();
+		registerScenes?.Invoke();
 		SceneManager.LoadScene(0);
 		Engine.Frames(20);
 		SceneManager.LoadScene(scene);
@@ -180,19 +182,13 @@ public class LevelTests
 	// A level whose first checkpoint slot is empty starts the player where he stands; a death brings him back there.
 	static void DieWithoutAFirstCheckpoint(string dir)
 	{
-		GameRun.Folders(dir);
-		Scenes.Register();
-		Engine.RegisterScene(2, "A1", () =>
+		Level(dir, "A1", () => Engine.RegisterScene(2, "A1", () =>
 		{
 			LevelScene.Build();
 			GameManager.Instance.checkPoints[0].gameObject.SetActive(false);
 			GameManager.Instance.checkPoints[0] = null;
 			PlayerController.Instance.transform.position = new Vector3(LevelScene.StartX, 2f, 0f);
-		});
-		SceneManager.LoadScene(0);
-		Engine.Frames(20);
-		SceneManager.LoadScene("A1");
-		Engine.Frames(150);
+		}));
 		Vector3 start = Player.transform.position;
 		Hold(KeyCode.RightArrow, 30);
 		Assert.True(Player.transform.position.x > start.x + 1f);
