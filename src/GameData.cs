@@ -514,6 +514,20 @@ public class GameData : ScriptableObject
 		{
 			_joystickDisconnectedTRCSpawned = false;
 			_trcUIError = null;
+			// After this callback the notice sets the time scale to 1 and keeps the focus on its own
+			// button until it is gone, so the paused time scale and the saved focus are restored from
+			// the task pool.
+			QueueTask(() =>
+			{
+				GameData.fTimeScale = GameManager.Instance != null && GameManager.Instance.Paused ? 0f : 1f;
+				if (_trcPrevUIFocus != null)
+				{
+					UIEOEInputModule.instance.SetFocus(_trcPrevUIFocus);
+					UIEOEInputModule.instance.SetKeyboardFocus(_trcPrevUIFocus);
+					if (_trcPrevUIFocus.GetComponent<Selectable>() != null)
+						_trcPrevUIFocus.GetComponent<Selectable>().Select();
+				}
+			}, "ControllerErrorContinue");
 		});
 	}
 

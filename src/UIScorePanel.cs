@@ -53,8 +53,8 @@ public class UIScorePanel : MonoBehaviour
     void OnDestroy()
     {
         CysaTra.Leaderboards.Rankings.OnSubmittedScoreForBoard -= Rankings_OnSubmittedScoreForBoard;
-        // The result handler is only attached while visible, so it is detached here only then.
-        if (gameObject.activeInHierarchy)
+        // The result handler is only attached while shown, so it is detached here only then.
+        if (gameObject.activeSelf)
         {
             CysaTra.Leaderboards.Rankings.OnReceivedLeaderboardEvent -= Rankings_OnReceivedLeaderboardEvent;
         }

@@ -65,4 +65,29 @@ public class GamepadTests
 		Assert.Equal(1f, Time.timeScale);
 		Assert.True(StickRight() > 1f);
 	}
+
+	[Fact]
+	public void UnpluggedInThePauseMenuItsContinueKeepsTheGamePausedAndTheMenuFocused()
+	{
+		GameRun.Start(typeof(GamepadTests), nameof(UnplugWhilePaused), GameRun.NewDir());
+	}
+
+	static void UnplugWhilePaused(string dir)
+	{
+		GameRun.Title(dir);
+		SceneManager.LoadScene("A1");
+		Rewired.Pad.Plug();
+		Engine.Frames(300);
+		GameRun.Press(KeyCode.Escape, 10);
+		Rewired.Pad.Unplug();
+		Engine.Frames(5);
+		Rewired.Pad.Plug();
+		Engine.Frames(5);
+		Pad("Action");
+		Engine.Frames(5);
+		Assert.False(GameData.IsTRCUILocked);
+		Assert.True(GameManager.Instance.Paused);
+		Assert.Equal(0f, Time.timeScale);
+		Assert.Equal("Button_Resume", HUD.Instance.eventSystem.currentSelectedGameObject.name);
+	}
 }
